@@ -40,8 +40,8 @@ namespace MyLibrary
             GameConstants.Instance().MenuFont = "Fonts/HeaderFont";  
             GameConstants.Instance().DebugTextYPosition = 0;
             MenuScreen.DefaultScale = 1.5f;
-            BackgroundScreen.BackgroundImage = "textures/titleScreen";
-            GameConstants.Instance().gameLogoFileName = "textures/logo";
+            BackgroundScreen.BackgroundImage = "Textures/titleScreen";
+            GameConstants.Instance().gameLogoFileName = "Textures/logo";
             BootScreen.PressStartYOffset = Functions.PercentOfHeight(0.2);
 
             calypso.SetFirstScreen(new BootScreen());

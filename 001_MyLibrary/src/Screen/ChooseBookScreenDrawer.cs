@@ -233,7 +233,7 @@ namespace MyLibrary.Screen
                     - ScreenManager.Font.LineSpacing * 1.5f);
 
                 // Hint text uses the screen's transition alpha, so it fades along with the screen.
-                Color customColor = new Color(192, 192, 192, TransitionAlpha);
+                Color customColor = new Color(192, 192, 192, (int)TransitionAlpha);
 
                 DrawFunctions.Draw(markButtonTexture,
                     (int)(x - markButtonTexture.Width * 1.15),

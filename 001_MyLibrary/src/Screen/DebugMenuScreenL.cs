@@ -7,7 +7,7 @@ using Microsoft.Xna.Framework.Input;
 
 namespace MyLibrary.Screen
 {
-    class DebugMenuScreenL : DebugMenuScreen
+    class DebugMenuScreenL : ObneLin.DebugMenuScreen
     {
         public DebugMenuScreenL()
         {

@@ -394,7 +394,7 @@ namespace CalypsoHelper
         /// When nothing matches, this returns default(T), which is null or zero. For a value type
         /// that cannot be told apart from a match equal to the default.
         /// </summary>
-        public static T Find<T>(List<T> list, Predicate<T> match)
+        public static T Find<T>(IList<T> list, Predicate<T> match)
         {
             foreach (T value in list)
             {

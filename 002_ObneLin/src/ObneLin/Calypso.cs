@@ -14,8 +14,6 @@ using System.Xml.Serialization;
 
 using Microsoft.Xna.Framework.Storage;
 
-using ContentProcessors;
-
 using ObneLin.GameStateManagement;
 
 using CalypsoHelper;

@@ -8,7 +8,7 @@ using Microsoft.Xna.Framework.GamerServices;
 
 using Microsoft.Xna.Framework.Input;
 
-using SolmevoHelper;
+using CalypsoHelper;
 
 using NetworkStateManagement;
 
@@ -155,7 +155,7 @@ namespace ObneLin.GameStateManagement
                 if (!Guide.IsVisible)
                 {
                     // if we come here, the user is signed in, proceed with that and check for storage device
-                    if (GameConstants.IsSignedIn && SolmevoHelper.Functions.CheckIfSignedIn(SolmevoHelper.GameConstants.leadController))
+                    if (GameConstants.IsSignedIn && CalypsoHelper.Functions.CheckIfSignedIn(CalypsoHelper.GameConstants.leadController))
                     {
                         SetStorageDevice();
                         awaitingSignInResult = false;

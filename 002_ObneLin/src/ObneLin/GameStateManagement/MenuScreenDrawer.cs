@@ -288,7 +288,7 @@ namespace ObneLin.GameStateManagement
             {
                 titlePosition.X += (titleOrigin.X - defaultStartX);
             }
-            Color titleColor = new Color(192, 192, 192, thisScreen.TransitionAlpha);
+            Color titleColor = new Color(192, 192, 192, (int)thisScreen.TransitionAlpha);
             const float titleScale = 1.25f;
 
             titlePosition.Y -= transitionOffset * 100;

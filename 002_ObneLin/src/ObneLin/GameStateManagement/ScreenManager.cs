@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
 using CalypsoHelper;
-using CalypsoPresetsLibrary;
 
 namespace ObneLin.GameStateManagement
 {
