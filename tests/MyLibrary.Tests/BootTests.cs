@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using Microsoft.Xna.Framework;
+using CalypsoHelper;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using MyLibrary.Screen;
@@ -13,6 +13,8 @@ namespace MyLibrary.Tests
     [Collection("Game")]
     public class BootTests
     {
+        static readonly string SettingsFile = Path.Combine(GameHost.StorageFolder, "Classic Works Library", "settings.xml");
+
         readonly GameHost host;
 
         public BootTests(GameHost host)
@@ -23,19 +25,129 @@ namespace MyLibrary.Tests
         /// <summary>
         /// The company logo leads to "Press Start" after 6 s; there Start (from the virtual
         /// controller) signs a profile in, picks the storage device and saves new settings.
+        /// Signing that profile out shows the notice, whose OK returns to the title screen.
         /// </summary>
         [Fact]
         public void StartAtPressStartSignsInAndReachesTheMainMenu()
         {
-            host.ReturnToBootScreen();
-            Assert.Empty(host.Get(() => Gamer.SignedInGamers.ToList()));
+            host.ToMainMenu();
+            File.Delete(SettingsFile);
 
-            host.WaitFor(() => host.GameTime.TotalSeconds > 6.5, "the Press Start page");
+            host.Do(() => SignedInGamer.SignOutAll());
+            Assert.Contains("You have signed out", host.TopMessage);
+            host.Press(Buttons.A);
+            host.WaitForTop<BootScreen>();
+
             host.Press(Buttons.Start);
-
             host.WaitForTop<MainMenuScreenL>();
             Assert.Single(host.Get(() => Gamer.SignedInGamers.ToList()));
-            Assert.True(File.Exists(Path.Combine(GameHost.StorageFolder, "Classic Works Library", "settings.xml")));
+            Assert.True(File.Exists(SettingsFile));
+        }
+
+        [Fact]
+        public void SavedSettingsAreLoadedAtStart()
+        {
+            host.ToMainMenu();
+            host.Do(() =>
+            {
+                SettingsL.Instance.fontScale = 1.5f;
+                SettingsL.Instance.Save(true);
+                SettingsL.Instance.fontScale = 1f;
+            });
+
+            host.ReturnToBootScreen();
+            host.Press(Buttons.Start);
+            host.WaitForTop<MainMenuScreenL>();
+            Assert.Equal(1.5f, host.Get(() => SettingsL.Instance.fontScale));
+            host.Do(() => SettingsL.Instance.RestoreDefaults());
+        }
+
+        /// <summary>
+        /// A corrupted settings.xml asks to overwrite it: yes saves a new file, no leaves it and
+        /// turns autosave off.
+        /// </summary>
+        [Theory]
+        [InlineData(Buttons.A)]
+        [InlineData(Buttons.B)]
+        public void CorruptedSettingsAskToOverwrite(Buttons answer)
+        {
+            host.ToMainMenu();
+            host.ReturnToBootScreen();
+            host.Do(() => SettingsL.Instance.RestoreDefaults());
+            File.WriteAllText(SettingsFile, "<SettingsL><fontScale>big</fontScale>");
+
+            host.Press(Buttons.Start);
+            Assert.Contains("corrupted", host.TopMessage);
+            host.Press(answer);
+
+            host.WaitForTop<MainMenuScreenL>();
+            bool overwritten = File.ReadAllText(SettingsFile).Contains("</SettingsL>");
+            Assert.Equal(answer == Buttons.A, overwritten);
+            Assert.Equal(answer == Buttons.A, host.Get(() => SettingsL.Instance.autosave));
+            host.Do(() => SettingsL.Instance.RestoreDefaults());
+        }
+
+        /// <summary>
+        /// With no storage device chosen the game asks whether to go on without saving: no asks
+        /// for a device again, yes goes on with default settings and autosave off.
+        /// </summary>
+        [Fact]
+        public void NoStorageDeviceAsksToContinueWithoutSaving()
+        {
+            host.ToMainMenu();
+            host.ReturnToBootScreen();
+            Environment.SetEnvironmentVariable("XNA_STORAGE_NONE", "1");
+            try
+            {
+                host.Press(Buttons.Start);
+                Assert.Equal(GameConstants.Instance().ContinueWithoutSavingText + "\n\n", host.TopMessage);
+                host.Press(Buttons.B);
+                host.Frames(10);
+                Assert.Equal(GameConstants.Instance().ContinueWithoutSavingText + "\n\n", host.TopMessage);
+                host.Press(Buttons.A);
+                host.WaitForTop<MainMenuScreenL>();
+                Assert.False(host.Get(() => FileManager.StorageDeviceSelected));
+                Assert.False(host.Get(() => SettingsL.Instance.autosave));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XNA_STORAGE_NONE", null);
+            }
+        }
+
+        /// <summary>
+        /// Settings.xml keeps what the reader changes, and a load brings it all back.
+        /// </summary>
+        [Fact]
+        public void SettingsRoundTripThroughSettingsXml()
+        {
+            host.ToMainMenu();
+            host.Do(() =>
+            {
+                SettingsL settings = SettingsL.Instance;
+                settings.fontScale = 2f;
+                settings.indentParagraphs = false;
+                settings.lastOpenedBook = "frankenstein";
+                settings.firstTimeFlag = false;
+                settings.AddBookmark("frankenstein", 42);
+                settings.ToggleReadStatus("mobyDick");
+                settings.Save(true);
+                settings.RestoreDefaults();
+            });
+
+            Assert.True(host.Get(() => SettingsL.Instance.Load()));
+            host.Do(() =>
+            {
+                SettingsL settings = SettingsL.Instance;
+                Assert.Equal(2f, settings.fontScale);
+                Assert.False(settings.indentParagraphs);
+                Assert.Equal("frankenstein", settings.lastOpenedBook);
+                Assert.False(settings.firstTimeFlag);
+                Assert.True(settings.HasBookmarks("frankenstein"));
+                Assert.True(settings.GetReadStatus("mobyDick"));
+                settings.RestoreDefaults();
+                settings.Save(true);
+            });
         }
     }
 }

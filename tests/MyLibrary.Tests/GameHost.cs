@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using Microsoft.Xna.Framework;
@@ -67,7 +68,11 @@ namespace MyLibrary.Tests
             }
         }
 
-        class Driver : GameComponent
+        /// <summary>
+        /// Runs the tests' work after each update, and counts frames by Draw: under load the
+        /// game runs several updates for one read of the input, once a frame.
+        /// </summary>
+        class Driver : DrawableGameComponent
         {
             readonly GameHost host;
 
@@ -84,6 +89,10 @@ namespace MyLibrary.Tests
                 {
                     action();
                 }
+            }
+
+            public override void Draw(GameTime gameTime)
+            {
                 Interlocked.Increment(ref host.frames);
             }
         }
@@ -147,7 +156,8 @@ namespace MyLibrary.Tests
             DateTime end = DateTime.UtcNow.AddSeconds(seconds);
             while (!Get(condition))
             {
-                Assert.True(DateTime.UtcNow < end, "Timed out waiting for " + what);
+                Assert.True(DateTime.UtcNow < end, "Timed out waiting for " + what + "; screens: " +
+                    string.Join(", ", Screens.Select(x => x.GetType().Name + " " + x.ScreenState + (x.IsExiting ? " exiting" : ""))));
                 Frames(1);
             }
         }
@@ -237,6 +247,18 @@ namespace MyLibrary.Tests
                 Press(Buttons.Start);
             }
             WaitForTop<MainMenuScreenL>();
+        }
+
+        /// <summary>
+        /// The text of the notification or message box on top.
+        /// </summary>
+        public string TopMessage
+        {
+            get
+            {
+                NotificationBoxScreen box = WaitForTop<NotificationBoxScreen>();
+                return (string)typeof(NotificationBoxScreen).GetField("message", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+            }
         }
 
         public void Dispose()
