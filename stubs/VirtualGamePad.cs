@@ -281,8 +281,9 @@ internal class StartupHook
             Stubs.VirtualGamePad.Attach();
             while (true)
             {
-                // Opening a FIFO waits for a writer; its end of file means the writer closed it.
-                using (var reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                // A FIFO is opened for writing too, so it never reaches its end between writers
+                // and no line written in that gap is lost.
+                using (var reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite)))
                 {
                     bool isFile = reader.BaseStream.CanSeek;
                     while (true)
