@@ -29,6 +29,10 @@ namespace Stubs
         static delegate* unmanaged[Cdecl]<IntPtr, int, byte, int> setVirtualButton;
         static delegate* unmanaged[Cdecl]<IntPtr, int, short, int> setVirtualAxis;
         static delegate* unmanaged[Cdecl]<IntPtr> getError;
+        static delegate* unmanaged[Cdecl]<IntPtr, int, byte> getButton;
+        static delegate* unmanaged[Cdecl]<IntPtr, int, short> getAxis;
+        static int lastButton = -1, lastAxis = -1;
+        static short lastValue;
 
         public static bool IsAttached
         {
@@ -186,6 +190,9 @@ namespace Stubs
             lock (gate)
             {
                 Check(joystick == IntPtr.Zero || setVirtualButton(joystick, index, down ? (byte)1 : (byte)0) < 0);
+                lastButton = index;
+                lastAxis = -1;
+                lastValue = down ? (short)1 : (short)0;
             }
         }
 
@@ -194,7 +201,31 @@ namespace Stubs
             lock (gate)
             {
                 Check(joystick == IntPtr.Zero || setVirtualAxis(joystick, index, value) < 0);
+                lastAxis = index;
+                lastButton = -1;
+                lastValue = value;
             }
+        }
+
+        /// <summary>
+        /// Waits until the program's SDL has taken in the last change, at its next event pump,
+        /// so that a press lasts at least one frame however slowly the frames come.
+        /// </summary>
+        public static bool WaitUntilSeen(int timeoutMilliseconds)
+        {
+            for (int waited = 0; waited < timeoutMilliseconds; waited += 5)
+            {
+                lock (gate)
+                {
+                    if ((lastButton >= 0 && getButton(joystick, lastButton) == lastValue) ||
+                        (lastAxis >= 0 && getAxis(joystick, lastAxis) == lastValue))
+                    {
+                        return true;
+                    }
+                }
+                Thread.Sleep(5);
+            }
+            return false;
         }
 
         static void Check(bool failed)
@@ -243,6 +274,8 @@ namespace Stubs
                         setVirtualButton = (delegate* unmanaged[Cdecl]<IntPtr, int, byte, int>)NativeLibrary.GetExport(library, "SDL_JoystickSetVirtualButton");
                         setVirtualAxis = (delegate* unmanaged[Cdecl]<IntPtr, int, short, int>)NativeLibrary.GetExport(library, "SDL_JoystickSetVirtualAxis");
                         getError = (delegate* unmanaged[Cdecl]<IntPtr>)NativeLibrary.GetExport(library, "SDL_GetError");
+                        getButton = (delegate* unmanaged[Cdecl]<IntPtr, int, byte>)NativeLibrary.GetExport(library, "SDL_JoystickGetButton");
+                        getAxis = (delegate* unmanaged[Cdecl]<IntPtr, int, short>)NativeLibrary.GetExport(library, "SDL_JoystickGetAxis");
                         return true;
                     }
                 }
@@ -330,8 +363,10 @@ internal class StartupHook
             return;
         }
         Stubs.VirtualGamePad.Press(button);
+        Stubs.VirtualGamePad.WaitUntilSeen(5000);
         Thread.Sleep(150);
         Stubs.VirtualGamePad.Release(button);
+        Stubs.VirtualGamePad.WaitUntilSeen(5000);
         Thread.Sleep(150);
     }
 }
