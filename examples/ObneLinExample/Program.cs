@@ -19,8 +19,9 @@ namespace ObneLinExample
             GraphicsDeviceManager graphics = new GraphicsDeviceManager(this);
             Content.RootDirectory = "Content";
             DrawManager.InitGraphics(graphics, true);
-            // The program's content has no Fonts/menufont.
+            // The program's content has no Fonts/menufont, and menus need a light background.
             GameConstants.Instance().MenuFont = "Fonts/HeaderFont";
+            BackgroundScreen.BackgroundImage = "Textures/titleScreen";
             Calypso calypso = new Calypso(this);
             Components.Add(calypso);
             calypso.SetFirstScreen(CreateScreen(screen));

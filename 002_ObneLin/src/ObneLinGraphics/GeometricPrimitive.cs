@@ -34,7 +34,7 @@ namespace ObneLinGraphics
         {
             vertexBuffer = new VertexBuffer(graphicsDevice, typeof(VertexPositionNormal), vertices.Count, BufferUsage.None);
             vertexBuffer.SetData(vertices.ToArray());
-            indexBuffer = new IndexBuffer(graphicsDevice, typeof(ushort), indices.Count, BufferUsage.None);
+            indexBuffer = new IndexBuffer(graphicsDevice, IndexElementSize.SixteenBits, indices.Count, BufferUsage.None);
             indexBuffer.SetData(indices.ToArray());
         }
     }

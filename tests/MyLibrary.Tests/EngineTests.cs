@@ -1,0 +1,282 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Net;
+using NetworkStateManagement;
+using ObneLin;
+using ObneLin.GameStateManagement;
+using ObneLinGraphics;
+using SaveLoad;
+using Xunit;
+
+namespace MyLibrary.Tests
+{
+    /// <summary>
+    /// The engine's parts the reader does not open: save/load, network menus, controller and
+    /// profile screens, player input and 3D helpers.
+    /// </summary>
+    [Collection("Game")]
+    public class EngineTests
+    {
+        readonly GameHost host;
+
+        public EngineTests(GameHost host)
+        {
+            this.host = host;
+        }
+
+        static T Field<T>(Type type, object o, string name)
+        {
+            return (T)type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        static string Message(GameScreen box)
+        {
+            return Field<string>(typeof(NotificationBoxScreen), box, "message");
+        }
+
+        List<string> Saves()
+        {
+            return host.Get(() => SaveLoadManager.SaveGameDescriptions.Select(d => d.ChapterName + "|" + d.FileName).ToList());
+        }
+
+        [Fact]
+        public void SaveScreenSavesNewestFirstOverwritesAndDeletesAfterAsking()
+        {
+            host.MainMenu();
+            var text = new SaveGameScreen.ScreenText { title = "Save", instructionToUser = "Name", defaultText = "Game" };
+            host.Do(() => host.ScreenManager.AddScreen(new SaveGameScreen("data", 100, "Day 1", text, "Test", "Test game"), PlayerIndex.One));
+            host.WaitForTop<SaveGameScreen>();
+            Assert.Empty(Saves());
+
+            host.Tap(Buttons.A);
+            host.WaitFor(() => SaveLoadManager.SaveGameDescriptions.Count == 1, "the first save");
+            host.Tap(Buttons.DPadUp, Buttons.A);
+            host.WaitFor(() => SaveLoadManager.SaveGameDescriptions.Count == 2, "the second save");
+            Assert.Equal(new[] { "Game 1|TestSaveGame2.xml", "Game 0|TestSaveGame1.xml" }, Saves());
+            Assert.Equal("0 MB", host.Get(() => SaveLoadManager.SaveGameDescriptions[0].FileSize));
+
+            host.Tap(Buttons.A);
+            host.WaitForTop<MessageBoxScreen>();
+            host.Tap(Buttons.A);
+            host.WaitFor(() => SaveLoadManager.SaveGameDescriptions.Count == 2 && SaveLoadManager.SaveGameDescriptions[0].FileName == "TestSaveGame2.xml"
+                && SaveLoadManager.SaveGameDescriptions[0].Timestamp > SaveLoadManager.SaveGameDescriptions[1].Timestamp, "the overwrite");
+
+            host.WaitForTop<SaveGameScreen>();
+            host.Tap(Buttons.Back);
+            host.WaitForTop<MessageBoxScreen>();
+            host.Tap(Buttons.A);
+            host.WaitFor(() => SaveLoadManager.SaveGameDescriptions.Count == 1, "the delete");
+            Assert.Equal(new[] { "Game 0|TestSaveGame1.xml" }, Saves());
+            Assert.False(File.Exists(Path.Combine(GameHost.StorageFolder, "Classic Works Library", "TestSaveGameDescription2.xml")));
+
+            host.Tap(Buttons.B);
+            host.WaitForTop<MyLibrary.Screen.MainMenuScreenL>();
+        }
+
+        [Fact]
+        public void OnlineMenuCreatesASystemLinkSessionThenFindsNoLobby()
+        {
+            host.MainMenu();
+            host.Do(() => host.ScreenManager.AddScreen(new OnlineMenuScreen(), null));
+            host.WaitForTop<OnlineMenuScreen>();
+            host.Tap(Buttons.DPadDown, Buttons.A);
+            host.WaitForTop<CreateOrFindSessionScreen>();
+            host.Tap(Buttons.DPadDown, Buttons.A);
+            host.WaitForTop<RoomSizeMenuScreen>();
+            host.Tap(Buttons.DPadDown, Buttons.A);
+
+            Assert.Equal(Resources.ErrorUnknown + "\n\n", Message(host.WaitForTop<NetworkErrorScreen>()));
+            NetworkSession session = host.Get(() => host.Game.Services.GetService<NetworkSession>());
+            Assert.Equal(NetworkSessionType.SystemLink, session.SessionType);
+            Assert.Equal(4, session.MaxGamers);
+            Assert.Equal(3, session.PrivateGamerSlots);
+            Assert.True(session.AllowHostMigration);
+            Assert.Equal(PlayerIndex.One, session.LocalGamers.Single().PlayerIndex);
+            host.Do(() =>
+            {
+                host.Game.Services.RemoveService(typeof(NetworkSession));
+                host.ScreenManager.GetScreens().Where(s => !(s is MyLibrary.Screen.MainMenuScreenL) && !(s is BackgroundScreen)).ToList().ForEach(s => host.ScreenManager.RemoveScreen(s));
+            });
+        }
+
+        public static IEnumerable<object[]> Errors()
+        {
+            yield return new object[] { new GamerPrivilegeException(), Resources.ErrorTrialMode };
+            yield return new object[] { new NetworkSessionJoinException("", NetworkSessionJoinError.SessionFull), Resources.ErrorSessionFull };
+            yield return new object[] { new NetworkSessionJoinException("", NetworkSessionJoinError.SessionNotFound), Resources.ErrorSessionNotFound };
+            yield return new object[] { new NetworkSessionJoinException("", NetworkSessionJoinError.SessionNotJoinable), Resources.ErrorSessionNotJoinable };
+            yield return new object[] { new NetworkNotAvailableException(), Resources.ErrorNetworkNotAvailable };
+            yield return new object[] { new NetworkException(), Resources.ErrorNetwork };
+            yield return new object[] { new InvalidOperationException(), Resources.ErrorUnknown };
+        }
+
+        [Theory]
+        [MemberData(nameof(Errors))]
+        public void NetworkErrorScreenNamesEachErrorKind(Exception exception, string text)
+        {
+            Assert.Equal(text + "\n\n", Message(new NetworkErrorScreen(exception)));
+        }
+
+        [Fact]
+        public void ProfileSignInSignsInTheChoosingControllerOrGivesUp()
+        {
+            host.MainMenu();
+            int signedIn = 0;
+            foreach (PlayerIndex player in new[] { PlayerIndex.Two, PlayerIndex.Four })
+            {
+                var screen = new ProfileSignInScreen(NetworkSessionType.SystemLink);
+                screen.ProfileSignedIn += delegate { signedIn++; };
+                host.Do(() => host.ScreenManager.AddScreen(screen, player));
+                host.WaitFor(() => !host.ScreenManager.GetScreens().Contains(screen), "the sign-in screen to close");
+            }
+            Assert.Equal(1, signedIn);
+            Assert.Equal(new[] { PlayerIndex.One, PlayerIndex.Two, PlayerIndex.Three }, host.Get(() => Gamer.SignedInGamers.Select(g => g.PlayerIndex).ToList()));
+            host.Do(() => { SignedInGamer.SignOut(PlayerIndex.Two); SignedInGamer.SignOut(PlayerIndex.Three); });
+        }
+
+        [Fact]
+        public void ControllerSelectJoinsWithAAndGoesOnWithStart()
+        {
+            host.MainMenu();
+            var screen = new ControllerSelectScreen();
+            host.Do(() => host.ScreenManager.AddScreen(screen, null));
+            host.WaitForTop<ControllerSelectScreen>();
+            host.Tap(Buttons.Start);
+            Assert.Same(screen, host.Top);
+            host.Tap(Buttons.A, Buttons.B, Buttons.Start);
+            Assert.Same(screen, host.Top);
+            host.Tap(Buttons.A, Buttons.Start);
+            host.WaitForTop<MyLibrary.Screen.MainMenuScreenL>();
+            Assert.Equal(new[] { true, false, false, false }, InputState.IsActive);
+            InputState.IsActive = new[] { true, true, true, true };
+        }
+
+        [Fact]
+        public void ChangeProfileListsTheSignedInLead()
+        {
+            host.MainMenu();
+            var screen = new ChangeProfileMenuScreen();
+            host.Do(() => host.ScreenManager.AddScreen(screen, PlayerIndex.One));
+            host.WaitForTop<ChangeProfileMenuScreen>();
+            List<MenuEntry> entries = host.Get(() => Field<List<MenuEntry>>(typeof(MenuScreen), screen, "menuEntries").ToList());
+            Assert.Equal(host.Get(() => Gamer.SignedInGamers[PlayerIndex.One].Gamertag), entries[0].Text);
+            Assert.Equal("Lead", entries[0].SecondaryText);
+            Assert.Equal("Controller 2 not connected", entries[1].Text);
+            host.Tap(Buttons.A);
+            host.WaitForTop<NotificationBoxScreen>();
+            host.Tap(Buttons.A);
+            host.Tap(Buttons.B);
+            host.WaitForTop<MyLibrary.Screen.MainMenuScreenL>();
+        }
+
+        [Fact]
+        public void InputSourceMapsPadAndKeyboardAndFlipKeepsTheLastFrame()
+        {
+            Input pad = new Input(), padOld = new Input(), keys = new Input(), keysOld = new Input();
+            PlayerManager.Reset();
+            PlayerManager.AddPlayer(new PlayerManager.Player());
+            PlayerManager.AddPlayer(new PlayerManager.Player());
+            PlayerManager.Assign(0, InputSource.InputSourceType.GamePad, 0, pad, padOld);
+            PlayerManager.Assign(1, InputSource.InputSourceType.Keyboard, 0, keys, keysOld);
+            InputSource padSource = PlayerManager.player[0].inputSource, keySource = PlayerManager.player[1].inputSource;
+            keySource.ConfigureKeyboard(InputSource.Button.B, Keys.K);
+
+            Stubs.VirtualGamePad.Press(Buttons.A);
+            Stubs.VirtualGamePad.SetRightTrigger(1);
+            SdlKeys.Send(Keys.Space, true);
+            SdlKeys.Send(Keys.K, true);
+            host.Frames(3);
+            host.Do(() => { padSource.GetInput(); keySource.GetInput(); });
+            Stubs.VirtualGamePad.Release(Buttons.A);
+            Stubs.VirtualGamePad.SetRightTrigger(0);
+            SdlKeys.Send(Keys.Space, false);
+            SdlKeys.Send(Keys.K, false);
+            host.Frames(3);
+
+            Assert.True(pad.Buttons[(int)InputSource.Button.A]);
+            Assert.Equal(1, pad.RightTrigger);
+            Assert.Equal(new[] { InputSource.Button.B, InputSource.Button.Start },
+                Enum.GetValues<InputSource.Button>().Where(b => keys.Buttons[(int)b]));
+            padSource.Flip();
+            host.Do(() => padSource.GetInput());
+            Assert.False(pad.Buttons[(int)InputSource.Button.A]);
+            Assert.True(padOld.Buttons[(int)InputSource.Button.A]);
+            Assert.Equal(1, padOld.RightTrigger);
+        }
+
+        [Theory]
+        [InlineData(true, 4, 12, 48)]
+        [InlineData(false, 4, 48, 12)]
+        public void AnimatedTextureSplitsFramesAlongItsOrientation(bool horizontal, int frames, int width, int height)
+        {
+            var texture = new AnimatedTexture(horizontal);
+            host.Do(() => texture.Load(host.Game.Content, "Textures/Buttons/AButton", frames));
+                        Assert.Equal(width, texture.FrameWidth);
+            Assert.Equal(height, texture.FrameHeight);
+        }
+
+        [Fact]
+        public void AnimatedTextureMultiFileSpreadsFramesOverTheMatchingContentFiles()
+        {
+            var texture = new AnimatedTextureMultiFile(true);
+            host.Do(() => texture.Load(host.Game.Content, "Textures/ControllerIcons/", 8));
+            Assert.Equal(new[] { 3, 3, 2 }, Field<List<AnimatedTexture>>(texture.GetType(), texture, "textureList").Select(t => t.FrameCount));
+        }
+
+        [Fact]
+        public void CubeHasFourVerticesAndTwoTrianglesPerFaceInDeviceBuffers()
+        {
+            CubePrimitive cube = host.Get(() => new CubePrimitive(host.Game.GraphicsDevice, 2));
+            var vertices = new VertexPositionNormal[24];
+            var indices = new ushort[36];
+            host.Do(() => { cube.vertexBuffer.GetData(vertices); cube.indexBuffer.GetData(indices); });
+            Assert.Equal(24, cube.vertexBuffer.VertexCount);
+            Assert.Equal(36, cube.indexBuffer.IndexCount);
+            Assert.All(vertices, v => Assert.Equal(1, Math.Abs(Vector3.Dot(v.Position, v.Normal))));
+            Assert.All(vertices, v => Assert.Equal(3, Math.Abs(v.Position.X) + Math.Abs(v.Position.Y) + Math.Abs(v.Position.Z)));
+            Assert.Equal(new ushort[] { 4, 5, 6, 4, 6, 7 }, indices.Skip(6).Take(6));
+            Assert.Equal(new Vector3(0, 0, -1), vertices[4].Normal);
+        }
+    }
+
+    static class EngineHostExtensions
+    {
+        /// <summary>
+        /// GameHost.ToMainMenu with presses that wait until the game has seen them.
+        /// </summary>
+        public static void MainMenu(this GameHost host)
+        {
+            if (!(host.Top is MyLibrary.Screen.MainMenuScreenL && host.Get(() => Gamer.SignedInGamers.Count) > 0))
+            {
+                host.ReturnToBootScreen();
+                host.WaitFor(() => host.GameTime.TotalSeconds > 6.5, "the Press Start page");
+                host.Tap(Buttons.Start);
+            }
+            host.WaitForTop<MyLibrary.Screen.MainMenuScreenL>();
+        }
+
+        /// <summary>
+        /// Presses and releases each button, waiting until the game has seen each change: a
+        /// busy machine can run several updates between two reads of the controller.
+        /// </summary>
+        public static void Tap(this GameHost host, params Buttons[] buttons)
+        {
+            foreach (Buttons button in buttons)
+            {
+                Stubs.VirtualGamePad.Press(button);
+                host.WaitFor(() => GamePad.GetState(PlayerIndex.One).IsButtonDown(button), button + " down");
+                host.Frames(2);
+                Stubs.VirtualGamePad.Release(button);
+                host.WaitFor(() => GamePad.GetState(PlayerIndex.One).IsButtonUp(button), button + " up");
+                host.Frames(2);
+            }
+        }
+    }
+}
