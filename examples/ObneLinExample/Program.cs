@@ -1,5 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
 using CalypsoHelper;
 using NetworkStateManagement;
 using ObneLin;
@@ -44,6 +45,9 @@ namespace ObneLinExample
                 case "controllers":
                     return new ControllerSelectScreen();
                 case "profiles":
+                    // As a title screen would: the first controller signs in and leads.
+                    Guide.ShowSignIn(1, false);
+                    GameConstants.IsSignedIn = true;
                     return new ChangeProfileMenuScreen();
                 case "slideshow":
                     return new SlideshowScreen(1, "Textures/tips", "Textures/controls");
