@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Xml.Serialization;
+using CalypsoHelper;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
@@ -78,6 +80,38 @@ namespace MyLibrary.Tests
 
             host.Tap(Buttons.B);
             host.WaitForTop<MyLibrary.Screen.MainMenuScreenL>();
+        }
+
+        [Fact]
+        public void LoadScreenListsTitleLocationSavesFromContentNewestFirst()
+        {
+            host.MainMenu();
+            string folder = Path.Combine(AppContext.BaseDirectory, "Content", "Saves");
+            Directory.CreateDirectory(folder);
+            var serializer = new XmlSerializer(typeof(SaveGameDescription));
+            foreach (int day in new[] { 1, 2 })
+            {
+                using (Stream stream = File.Create(Path.Combine(folder, "TitleSaveGameDescription" + day + ".xml")))
+                {
+                    serializer.Serialize(stream, new SaveGameDescription { ChapterName = "Day " + day, Timestamp = new DateTime(2020, 1, day) });
+                }
+            }
+            File.WriteAllText(Path.Combine(folder, "TitleSaveGameDescription3.xml"), "not xml");
+            try
+            {
+                host.Do(() => FileManager.LoadManifest(host.Game.Content));
+                host.Do(() => host.ScreenManager.AddScreen(new LoadGameScreen("Load?", "Title", "Title game", true), PlayerIndex.One));
+                host.WaitForTop<LoadGameScreen>();
+                Assert.Equal(new[] { "Day 2", "Day 1", "CORRUPTED DATA" }, host.Get(() => SaveLoadManager.SaveGameDescriptions.Select(d => d.ChapterName).ToList()));
+                host.Tap(Buttons.B);
+                host.WaitForTop<MyLibrary.Screen.MainMenuScreenL>();
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+                host.Do(() => FileManager.LoadManifest(host.Game.Content));
+                SaveLoadManager.UsingTitleLocation = false;
+            }
         }
 
         [Fact]
