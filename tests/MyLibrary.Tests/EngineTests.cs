@@ -211,6 +211,21 @@ namespace MyLibrary.Tests
         }
 
         [Fact]
+        public void SlideshowHidesForItsHideTimeThenShowsEachSlide()
+        {
+            host.MainMenu();
+            var screen = new SlideshowScreen(1, "Textures/tips", "Textures/controls");
+            host.Do(() => host.ScreenManager.AddScreen(screen, PlayerIndex.One));
+            host.Frames(5);
+            Assert.True(host.Get(() => Field<bool>(typeof(SlideshowScreen), screen, "hide")));
+            host.WaitFor(() => !Field<bool>(typeof(SlideshowScreen), screen, "hide"), "the hide time to pass");
+            host.Tap(Buttons.A);
+            Assert.Equal(1, host.Get(() => Field<int>(typeof(SlideshowScreen), screen, "currentScreen")));
+            host.Tap(Buttons.A);
+            host.WaitForTop<MyLibrary.Screen.MainMenuScreenL>();
+        }
+
+        [Fact]
         public void InputSourceMapsPadAndKeyboardAndFlipKeepsTheLastFrame()
         {
             Input pad = new Input(), padOld = new Input(), keys = new Input(), keysOld = new Input();
@@ -298,7 +313,8 @@ namespace MyLibrary.Tests
 
         /// <summary>
         /// Presses and releases each button, waiting until the game has seen each change: a
-        /// busy machine can run several updates between two reads of the controller.
+        /// busy machine runs several updates between two reads of the controller, so a press
+        /// held for a count of frames can be missed, or held long enough to repeat.
         /// </summary>
         public static void Tap(this GameHost host, params Buttons[] buttons)
         {
@@ -306,10 +322,9 @@ namespace MyLibrary.Tests
             {
                 Stubs.VirtualGamePad.Press(button);
                 host.WaitFor(() => GamePad.GetState(PlayerIndex.One).IsButtonDown(button), button + " down");
-                host.Frames(2);
                 Stubs.VirtualGamePad.Release(button);
                 host.WaitFor(() => GamePad.GetState(PlayerIndex.One).IsButtonUp(button), button + " up");
-                host.Frames(2);
+                host.Frames(1);
             }
         }
     }

@@ -62,6 +62,7 @@ namespace ObneLin.GameStateManagement
         #region Init Methods.
         protected override void LoadScreens()
         {
+            hideStart = ScreenManager.GameTime.TotalGameTime;
             if (provideBackground)
             {
                 // Loaded only when a background is wanted, since Draw uses it only then.
