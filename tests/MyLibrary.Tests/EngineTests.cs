@@ -51,41 +51,41 @@ namespace MyLibrary.Tests
         [Fact]
         public void SaveScreenSavesNewestFirstOverwritesAndDeletesAfterAsking()
         {
-            host.MainMenu();
+            host.ToMainMenu();
             var text = new SaveGameScreen.ScreenText { title = "Save", instructionToUser = "Name", defaultText = "Game" };
             host.Do(() => host.ScreenManager.AddScreen(new SaveGameScreen("data", 100, "Day 1", text, "Test", "Test game"), PlayerIndex.One));
             host.WaitForTop<SaveGameScreen>();
             Assert.Empty(Saves());
 
-            host.Tap(Buttons.A);
+            host.Press(Buttons.A);
             host.WaitFor(() => SaveLoadManager.SaveGameDescriptions.Count == 1, "the first save");
-            host.Tap(Buttons.DPadUp, Buttons.A);
+            host.Press(Buttons.DPadUp, Buttons.A);
             host.WaitFor(() => SaveLoadManager.SaveGameDescriptions.Count == 2, "the second save");
             Assert.Equal(new[] { "Game 1|TestSaveGame2.xml", "Game 0|TestSaveGame1.xml" }, Saves());
             Assert.Equal("0 MB", host.Get(() => SaveLoadManager.SaveGameDescriptions[0].FileSize));
 
-            host.Tap(Buttons.A);
+            host.Press(Buttons.A);
             host.WaitForTop<MessageBoxScreen>();
-            host.Tap(Buttons.A);
+            host.Press(Buttons.A);
             host.WaitFor(() => SaveLoadManager.SaveGameDescriptions.Count == 2 && SaveLoadManager.SaveGameDescriptions[0].FileName == "TestSaveGame2.xml"
                 && SaveLoadManager.SaveGameDescriptions[0].Timestamp > SaveLoadManager.SaveGameDescriptions[1].Timestamp, "the overwrite");
 
             host.WaitForTop<SaveGameScreen>();
-            host.Tap(Buttons.Back);
+            host.Press(Buttons.Back);
             host.WaitForTop<MessageBoxScreen>();
-            host.Tap(Buttons.A);
+            host.Press(Buttons.A);
             host.WaitFor(() => SaveLoadManager.SaveGameDescriptions.Count == 1, "the delete");
             Assert.Equal(new[] { "Game 0|TestSaveGame1.xml" }, Saves());
             Assert.False(File.Exists(Path.Combine(GameHost.StorageFolder, "Classic Works Library", "TestSaveGameDescription2.xml")));
 
-            host.Tap(Buttons.B);
+            host.Press(Buttons.B);
             host.WaitForTop<MyLibrary.Screen.MainMenuScreenL>();
         }
 
         [Fact]
         public void LoadScreenListsTitleLocationSavesFromContentNewestFirst()
         {
-            host.MainMenu();
+            host.ToMainMenu();
             string folder = Path.Combine(AppContext.BaseDirectory, "Content", "Saves");
             Directory.CreateDirectory(folder);
             var serializer = new XmlSerializer(typeof(SaveGameDescription));
@@ -103,7 +103,7 @@ namespace MyLibrary.Tests
                 host.Do(() => host.ScreenManager.AddScreen(new LoadGameScreen("Load?", "Title", "Title game", true), PlayerIndex.One));
                 host.WaitForTop<LoadGameScreen>();
                 Assert.Equal(new[] { "Day 2", "Day 1", "CORRUPTED DATA" }, host.Get(() => SaveLoadManager.SaveGameDescriptions.Select(d => d.ChapterName).ToList()));
-                host.Tap(Buttons.B);
+                host.Press(Buttons.B);
                 host.WaitForTop<MyLibrary.Screen.MainMenuScreenL>();
             }
             finally
@@ -117,14 +117,14 @@ namespace MyLibrary.Tests
         [Fact]
         public void OnlineMenuCreatesASystemLinkSessionThenFindsNoLobby()
         {
-            host.MainMenu();
+            host.ToMainMenu();
             host.Do(() => host.ScreenManager.AddScreen(new OnlineMenuScreen(), null));
             host.WaitForTop<OnlineMenuScreen>();
-            host.Tap(Buttons.DPadDown, Buttons.A);
+            host.Press(Buttons.DPadDown, Buttons.A);
             host.WaitForTop<CreateOrFindSessionScreen>();
-            host.Tap(Buttons.DPadDown, Buttons.A);
+            host.Press(Buttons.DPadDown, Buttons.A);
             host.WaitForTop<RoomSizeMenuScreen>();
-            host.Tap(Buttons.DPadDown, Buttons.A);
+            host.Press(Buttons.DPadDown, Buttons.A);
 
             Assert.Equal(Resources.ErrorUnknown + "\n\n", Message(host.WaitForTop<NetworkErrorScreen>()));
             NetworkSession session = host.Get(() => host.Game.Services.GetService<NetworkSession>());
@@ -161,7 +161,7 @@ namespace MyLibrary.Tests
         [Fact]
         public void ProfileSignInSignsInTheChoosingControllerOrGivesUp()
         {
-            host.MainMenu();
+            host.ToMainMenu();
             int signedIn = 0;
             foreach (PlayerIndex player in new[] { PlayerIndex.Two, PlayerIndex.Four })
             {
@@ -178,15 +178,15 @@ namespace MyLibrary.Tests
         [Fact]
         public void ControllerSelectJoinsWithAAndGoesOnWithStart()
         {
-            host.MainMenu();
+            host.ToMainMenu();
             var screen = new ControllerSelectScreen();
             host.Do(() => host.ScreenManager.AddScreen(screen, null));
             host.WaitForTop<ControllerSelectScreen>();
-            host.Tap(Buttons.Start);
+            host.Press(Buttons.Start);
             Assert.Same(screen, host.Top);
-            host.Tap(Buttons.A, Buttons.B, Buttons.Start);
+            host.Press(Buttons.A, Buttons.B, Buttons.Start);
             Assert.Same(screen, host.Top);
-            host.Tap(Buttons.A, Buttons.Start);
+            host.Press(Buttons.A, Buttons.Start);
             host.WaitForTop<MyLibrary.Screen.MainMenuScreenL>();
             Assert.Equal(new[] { true, false, false, false }, InputState.IsActive);
             InputState.IsActive = new[] { true, true, true, true };
@@ -195,7 +195,7 @@ namespace MyLibrary.Tests
         [Fact]
         public void ChangeProfileListsTheSignedInLead()
         {
-            host.MainMenu();
+            host.ToMainMenu();
             var screen = new ChangeProfileMenuScreen();
             host.Do(() => host.ScreenManager.AddScreen(screen, PlayerIndex.One));
             host.WaitForTop<ChangeProfileMenuScreen>();
@@ -203,25 +203,25 @@ namespace MyLibrary.Tests
             Assert.Equal(host.Get(() => Gamer.SignedInGamers[PlayerIndex.One].Gamertag), entries[0].Text);
             Assert.Equal("Lead", entries[0].SecondaryText);
             Assert.Equal("Controller 2 not connected", entries[1].Text);
-            host.Tap(Buttons.A);
+            host.Press(Buttons.A);
             host.WaitForTop<NotificationBoxScreen>();
-            host.Tap(Buttons.A);
-            host.Tap(Buttons.B);
+            host.Press(Buttons.A);
+            host.Press(Buttons.B);
             host.WaitForTop<MyLibrary.Screen.MainMenuScreenL>();
         }
 
         [Fact]
         public void SlideshowHidesForItsHideTimeThenShowsEachSlide()
         {
-            host.MainMenu();
+            host.ToMainMenu();
             var screen = new SlideshowScreen(1, "Textures/tips", "Textures/controls");
             host.Do(() => host.ScreenManager.AddScreen(screen, PlayerIndex.One));
             host.Frames(5);
             Assert.True(host.Get(() => Field<bool>(typeof(SlideshowScreen), screen, "hide")));
             host.WaitFor(() => !Field<bool>(typeof(SlideshowScreen), screen, "hide"), "the hide time to pass");
-            host.Tap(Buttons.A);
+            host.Press(Buttons.A);
             Assert.Equal(1, host.Get(() => Field<int>(typeof(SlideshowScreen), screen, "currentScreen")));
-            host.Tap(Buttons.A);
+            host.Press(Buttons.A);
             host.WaitForTop<MyLibrary.Screen.MainMenuScreenL>();
         }
 
@@ -292,40 +292,6 @@ namespace MyLibrary.Tests
             Assert.All(vertices, v => Assert.Equal(3, Math.Abs(v.Position.X) + Math.Abs(v.Position.Y) + Math.Abs(v.Position.Z)));
             Assert.Equal(new ushort[] { 4, 5, 6, 4, 6, 7 }, indices.Skip(6).Take(6));
             Assert.Equal(new Vector3(0, 0, -1), vertices[4].Normal);
-        }
-    }
-
-    static class EngineHostExtensions
-    {
-        /// <summary>
-        /// GameHost.ToMainMenu with presses that wait until the game has seen them.
-        /// </summary>
-        public static void MainMenu(this GameHost host)
-        {
-            if (!(host.Top is MyLibrary.Screen.MainMenuScreenL && host.Get(() => Gamer.SignedInGamers.Count) > 0))
-            {
-                host.ReturnToBootScreen();
-                host.WaitFor(() => host.GameTime.TotalSeconds > 6.5, "the Press Start page");
-                host.Tap(Buttons.Start);
-            }
-            host.WaitForTop<MyLibrary.Screen.MainMenuScreenL>();
-        }
-
-        /// <summary>
-        /// Presses and releases each button, waiting until the game has seen each change: a
-        /// busy machine runs several updates between two reads of the controller, so a press
-        /// held for a count of frames can be missed, or held long enough to repeat.
-        /// </summary>
-        public static void Tap(this GameHost host, params Buttons[] buttons)
-        {
-            foreach (Buttons button in buttons)
-            {
-                Stubs.VirtualGamePad.Press(button);
-                host.WaitFor(() => GamePad.GetState(PlayerIndex.One).IsButtonDown(button), button + " down");
-                Stubs.VirtualGamePad.Release(button);
-                host.WaitFor(() => GamePad.GetState(PlayerIndex.One).IsButtonUp(button), button + " up");
-                host.Frames(1);
-            }
         }
     }
 }

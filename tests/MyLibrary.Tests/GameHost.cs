@@ -184,12 +184,17 @@ namespace MyLibrary.Tests
             return (T)Top;
         }
 
+        /// <summary>
+        /// Presses and releases a button, each change held until the game has read it.
+        /// </summary>
         public void Press(Buttons button)
         {
             VirtualGamePad.Press(button);
-            Frames(3);
+            VirtualGamePad.WaitUntilSeen(5000);
+            Frames(2);
             VirtualGamePad.Release(button);
-            Frames(3);
+            VirtualGamePad.WaitUntilSeen(5000);
+            Frames(2);
         }
 
         public void Press(params Buttons[] buttons)
