@@ -116,6 +116,36 @@ namespace MyLibrary.Tests
         }
 
         /// <summary>
+        /// A device with less room than the game needs (a 1 MB file system here) warns; yes goes
+        /// on with it.
+        /// </summary>
+        [Fact]
+        public void TooLittleSpaceWarns()
+        {
+            host.ToMainMenu();
+            host.ReturnToBootScreen();
+            string small = Path.Combine(Path.GetTempPath(), "mylibrary-small-" + Environment.ProcessId);
+            Directory.CreateDirectory(small);
+            System.Diagnostics.Process.Start("mount", "-t tmpfs -o size=1M tmpfs " + small).WaitForExit();
+            Environment.SetEnvironmentVariable("XNA_STORAGE_DIR", small);
+            host.Do(() => GameConstants.Instance().MinStorageBytes = 2000000);
+            try
+            {
+                host.Press(Buttons.Start);
+                Assert.Contains("may not have enough space", host.TopMessage);
+                host.Press(Buttons.A);
+                host.WaitForTop<MainMenuScreenL>();
+                Assert.True(File.Exists(Path.Combine(small, "Classic Works Library", "settings.xml")));
+            }
+            finally
+            {
+                host.Do(() => GameConstants.Instance().MinStorageBytes = 0);
+                Environment.SetEnvironmentVariable("XNA_STORAGE_DIR", GameHost.StorageFolder);
+                System.Diagnostics.Process.Start("umount", small).WaitForExit();
+            }
+        }
+
+        /// <summary>
         /// Settings.xml keeps what the reader changes, and a load brings it all back.
         /// </summary>
         [Fact]
