@@ -116,6 +116,30 @@ namespace MyLibrary.Tests
         }
 
         /// <summary>
+        /// When sign-in gives no profile the game asks whether to go on without saving; no shows
+        /// the sign-in again, and a profile signed in then goes on to the main menu.
+        /// </summary>
+        [Fact]
+        public void NoProfileAsksAndNoSignsInAgain()
+        {
+            host.ToMainMenu();
+            host.ReturnToBootScreen();
+            Environment.SetEnvironmentVariable("XNA_SIGNIN_NONE", "1");
+            try
+            {
+                host.Press(Buttons.Start);
+                Assert.Contains("without a profile signed in", host.TopMessage);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XNA_SIGNIN_NONE", null);
+            }
+            host.Press(Buttons.B);
+            host.WaitForTop<MainMenuScreenL>();
+            Assert.Single(host.Get(() => Gamer.SignedInGamers.ToList()));
+        }
+
+        /// <summary>
         /// A device with less room than the game needs (a 1 MB file system here) warns; yes goes
         /// on with it.
         /// </summary>
