@@ -53,7 +53,7 @@ namespace MyLibrary.Screen
             }
         }
 
-        protected override void QuitGameMenuEntrySelected(object sender, PlayerIndexEventArgs e)
+        protected override void ConfirmQuitMessageBoxAccepted(object sender, PlayerIndexEventArgs e)
         {
             // The main menu opens with its second entry selected.
             MainMenuScreenL.StartingEntry = 1;

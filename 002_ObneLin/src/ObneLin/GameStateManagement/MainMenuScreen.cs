@@ -1,6 +1,7 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Input;
 using CalypsoHelper;
 
 namespace ObneLin.GameStateManagement
@@ -62,6 +63,20 @@ namespace ObneLin.GameStateManagement
         protected void AddExitGameOption()
         {
             AddMenuEntry("Exit", (sender, e) => OnCancel(e.PlayerIndex));
+        }
+
+        /// <summary>
+        /// In cheat mode Back (or Backspace) opens the game's debug menu.
+        /// </summary>
+        public override void HandleInput(InputState input)
+        {
+            PlayerIndex playerIndex;
+            if (ScreenManager.cheatMode && (input.IsNewButtonPress(Buttons.Back, ControllingPlayer, out playerIndex)
+                || input.IsNewKeyPress(Keys.Back, ControllingPlayer, out playerIndex)))
+            {
+                ScreenManager.AddScreen((GameScreen)Activator.CreateInstance(ScreenManager.DebugMenuType), playerIndex);
+            }
+            base.HandleInput(input);
         }
 
         /// <summary>

@@ -1,0 +1,182 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using CalypsoHelper;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using MyLibrary.Screen;
+using ObneLin.GameStateManagement;
+using ObneLinGraphics;
+using Stubs;
+using Xunit;
+
+namespace MyLibrary.Tests
+{
+    [Collection("Game")]
+    public class DebugTests
+    {
+        static readonly Keys[] Calypso = { Keys.C, Keys.A, Keys.L, Keys.Y, Keys.P, Keys.S, Keys.O };
+        readonly GameHost host;
+
+        public DebugTests(GameHost host)
+        {
+            this.host = host;
+        }
+
+        /// <summary>
+        /// C A L Y P S O turns cheat mode and the debug text on; the main menu then opens the
+        /// program's debug menu on Back. Typed again, it turns both off.
+        /// </summary>
+        [Fact]
+        public void CheatCodeOpensTheDebugMenu()
+        {
+            host.ToMainMenu();
+            host.Type(Calypso);
+            Assert.True(host.Get(() => ScreenManager.cheatMode && GameConstants.displayDebugText));
+            Assert.Contains("Cheat Mode enabled", host.Messages());
+
+            host.Push(Buttons.Back);
+            host.WaitForTop<DebugMenuScreenL>();
+            host.Push(Buttons.B);
+            host.WaitForTop<MainMenuScreenL>();
+
+            host.Type(Calypso);
+            Assert.False(host.Get(() => ScreenManager.cheatMode || GameConstants.displayDebugText));
+            host.Push(Buttons.Back);
+            Assert.IsType<MainMenuScreenL>(host.Top);
+        }
+
+        [Theory]
+        [InlineData("Debug Text:", "Debug Text ON")]
+        [InlineData("Turn on keyboard control", "Enter gameplay first.")]
+        [InlineData("Load game", "This option is currently disabled")]
+        [InlineData("Access virtual keyboard", "default text goes here")]
+        [InlineData("Access virtual keyboard", "Text entry cancelled")]
+        public void DebugMenuEntriesReport(string entry, string message)
+        {
+            OpenDebugMenu();
+            try
+            {
+                Guide.SimulateKeyboardCancel = message == "Text entry cancelled";
+                host.Choose(entry);
+                Assert.Equal(message, host.Messages().Last());
+            }
+            finally
+            {
+                Guide.SimulateKeyboardCancel = false;
+                GameConstants.displayDebugText = false;
+            }
+        }
+
+        [Fact]
+        public void DisableDefaultCharacterClearsEveryFont()
+        {
+            FontManager.FontName[] fonts = Functions.GetEnumValues<FontManager.FontName>();
+            OpenDebugMenu();
+            try
+            {
+                host.Choose("*Disable default character");
+                Assert.All(fonts, f => Assert.Null(host.Get(() => FontManager.GetFont(f).DefaultCharacter)));
+                Assert.Equal("Default character disabled for " + fonts.Last(), host.Messages().Last());
+            }
+            finally
+            {
+                host.Do(() => { foreach (var f in fonts) FontManager.GetFont(f).DefaultCharacter = '*'; });
+            }
+        }
+
+        [Fact]
+        public void LoadEverythingLoadsEveryRawBook()
+        {
+            OpenDebugMenu();
+            host.Choose("*LoadEverything");
+            var books = (IDictionary)typeof(BookDataManager).GetField("bookDataDictionary", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            host.WaitFor(() => books.Values.Cast<object>().All(b => (bool)b.GetType().GetField("rawBookLoaded").GetValue(b)), "every raw book", 120);
+        }
+
+        /// <summary>
+        /// The viewer hands the renderer the expression its buttons set; Start leaves it.
+        /// </summary>
+        [Fact]
+        public void AvatarExpressionViewerChangesTheExpression()
+        {
+            OpenDebugMenu();
+            host.Choose("Avatar Expression Viewer");
+            var viewer = host.WaitForTop<AvatarExpressionViewerScreen>();
+            var renderer = (AvatarRenderer)typeof(AvatarExpressionViewerScreen).GetField("avatarRenderer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(viewer);
+            host.Push(Buttons.A, Buttons.RightShoulder);
+            host.Frames(2);
+            Assert.Equal((AvatarMouth)1, renderer.LastExpression.Mouth);
+            Assert.Equal((AvatarEyebrow)1, renderer.LastExpression.LeftEyebrow);
+            host.Push(Buttons.Start);
+            host.WaitForTop<DebugMenuScreenL>();
+        }
+
+        void OpenDebugMenu()
+        {
+            if (!(host.Top is DebugMenuScreenL))
+            {
+                host.ToMainMenu();
+                host.Do(() => host.ScreenManager.AddScreen(new DebugMenuScreenL(), PlayerIndex.One));
+                host.WaitForTop<DebugMenuScreenL>();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Input that waits until a frame has seen each press and each release (a slow frame can
+    /// otherwise take in both at once), menu choice by entry text, and the on-screen messages.
+    /// </summary>
+    static class HostExtensions
+    {
+        public static void Type(this GameHost host, params Keys[] keys)
+        {
+            foreach (Keys key in keys)
+            {
+                SdlKeys.Send(key, true);
+                host.WaitFor(() => Keyboard.GetState().IsKeyDown(key), key + " down");
+                SdlKeys.Send(key, false);
+                host.WaitFor(() => Keyboard.GetState().IsKeyUp(key), key + " up");
+            }
+        }
+
+        public static void Push(this GameHost host, params Buttons[] buttons)
+        {
+            foreach (Buttons button in buttons)
+            {
+                VirtualGamePad.Press(button);
+                host.WaitFor(() => GamePad.GetState(PlayerIndex.One).IsButtonDown(button), button + " down");
+                VirtualGamePad.Release(button);
+                host.WaitFor(() => GamePad.GetState(PlayerIndex.One).IsButtonUp(button), button + " up");
+            }
+        }
+
+        /// <summary>
+        /// Highlights the top menu's entry with that text and presses A.
+        /// </summary>
+        public static void Choose(this GameHost host, string text)
+        {
+            host.Do(() =>
+            {
+                GameScreen menu = host.Top;
+                IList<MenuEntry> entries = menu.Entries();
+                typeof(MenuScreen).GetField("selectedEntry", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(menu, entries.IndexOf(entries.First(e => e.Text == text)));
+            });
+            host.Push(Buttons.A);
+        }
+
+        public static IList<MenuEntry> Entries(this GameScreen menu)
+        {
+            return (IList<MenuEntry>)typeof(MenuScreen).GetProperty("MenuEntries", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu);
+        }
+
+        public static string[] Messages(this GameHost host)
+        {
+            var queue = (IEnumerable)typeof(Text).GetField("messageQueue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            return host.Get(() => queue.Cast<object>().Select(m => (string)m.GetType().GetField("messageText").GetValue(m)).ToArray());
+        }
+    }
+}

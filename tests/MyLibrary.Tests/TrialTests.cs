@@ -1,0 +1,119 @@
+using System.Linq;
+using CalypsoHelper;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
+using MyLibrary.Screen;
+using ObneLin.GameStateManagement;
+using Xunit;
+
+namespace MyLibrary.Tests
+{
+    [Collection("Game")]
+    public class TrialTests
+    {
+        readonly GameHost host;
+
+        public TrialTests(GameHost host)
+        {
+            this.host = host;
+        }
+
+        /// <summary>
+        /// In the trial "Moby Dick" opens the sell screen, where X makes the marketplace offer and
+        /// B leaves; "Frankenstein" opens, and its pause menu's Return to Library asks, then goes
+        /// back to the main menu alone.
+        /// </summary>
+        [Fact]
+        public void TrialSellsLockedBooksAndOpensTheOthers()
+        {
+            host.ToMainMenu();
+            host.Choose("Browse Books");
+            host.WaitForTop<ChooseBookScreen>();
+            host.Choose("Moby Dick");
+            host.WaitForTop<SellScreen>();
+            int offers = Guide.MarketplaceShownCount;
+            host.Push(Buttons.X);
+            Assert.Equal(offers + 1, Guide.MarketplaceShownCount);
+            host.Push(Buttons.B);
+            host.WaitForTop<ChooseBookScreen>();
+
+            host.Choose("Frankenstein");
+            host.WaitFor(() => GameplayScreenL.bookFileName == "frankenstein" && host.Top is GameplayScreenL, "the book", 60);
+            host.Push(Buttons.Start);
+            host.WaitForTop<PauseMenuScreenL>();
+            host.Choose("Return to Library");
+            host.WaitForTop<MessageBoxScreen>();
+            host.Push(Buttons.A);
+            host.WaitForTop<MainMenuScreenL>();
+            Assert.DoesNotContain(host.Screens, s => s is SellScreen);
+        }
+
+        /// <summary>
+        /// The main menu's purchase entry makes the offer to a profile allowed to buy, and
+        /// otherwise asks to sign in.
+        /// </summary>
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void PurchaseEntryOffersTheFullVersion(bool allowPurchase)
+        {
+            host.ToMainMenu();
+            host.Do(() =>
+            {
+                SignedInGamer.SignOut(PlayerIndex.One);
+                SignedInGamer.SignIn(PlayerIndex.One, "Buyer", allowPurchaseContent: allowPurchase);
+            });
+            try
+            {
+                int offers = Guide.MarketplaceShownCount;
+                host.Choose("Purchase Full Version");
+                Assert.Equal(allowPurchase ? offers + 1 : offers, Guide.MarketplaceShownCount);
+                Assert.Equal(!allowPurchase, host.Top is NotificationBoxScreen);
+                if (!allowPurchase)
+                {
+                    host.Push(Buttons.A);
+                }
+            }
+            finally
+            {
+                host.Do(() =>
+                {
+                    SignedInGamer.SignOut(PlayerIndex.One);
+                    SignedInGamer.SignIn(PlayerIndex.One, "Reader");
+                });
+            }
+        }
+
+        /// <summary>
+        /// A purchase made on the sell screen closes it, the library thanks once, and the main
+        /// menu no longer offers the full version.
+        /// </summary>
+        [Fact]
+        public void FullVersionClosesTheSellScreenAndThanksOnce()
+        {
+            host.ToMainMenu();
+            host.Choose("Browse Books");
+            host.WaitForTop<ChooseBookScreen>();
+            host.Choose("Moby Dick");
+            host.WaitForTop<SellScreen>();
+            try
+            {
+                Guide.SimulatedFullVersion = true;
+                host.WaitForTop<NotificationBoxScreen>();
+                Assert.DoesNotContain(host.Screens, s => s is SellScreen && !s.IsExiting);
+                host.Push(Buttons.A);
+                host.WaitForTop<ChooseBookScreen>();
+                host.Frames(5);
+                Assert.IsType<ChooseBookScreen>(host.Top);
+                Assert.DoesNotContain("Purchase Full Version", host.Get(() => new MainMenuScreenL().Entries().Select(e => e.Text).ToList()));
+            }
+            finally
+            {
+                Guide.SimulatedFullVersion = false;
+                GameConstants.Instance().PurchaseDetected = false;
+            }
+        }
+
+    }
+}
