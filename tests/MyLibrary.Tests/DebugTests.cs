@@ -33,7 +33,7 @@ namespace MyLibrary.Tests
         [Fact]
         public void CheatCodeOpensTheDebugMenu()
         {
-            host.ToMainMenu();
+            host.Home();
             host.Type(Calypso);
             Assert.True(host.Get(() => ScreenManager.cheatMode && GameConstants.displayDebugText));
             Assert.Contains("Cheat Mode enabled", host.Messages());
@@ -79,8 +79,8 @@ namespace MyLibrary.Tests
             try
             {
                 host.Choose("*Disable default character");
-                Assert.All(fonts, f => Assert.Null(host.Get(() => FontManager.GetFont(f).DefaultCharacter)));
                 Assert.Equal("Default character disabled for " + fonts.Last(), host.Messages().Last());
+                Assert.All(fonts, f => Assert.Null(host.Get(() => FontManager.GetFont(f).DefaultCharacter)));
             }
             finally
             {
@@ -119,7 +119,7 @@ namespace MyLibrary.Tests
         {
             if (!(host.Top is DebugMenuScreenL))
             {
-                host.ToMainMenu();
+                host.Home();
                 host.Do(() => host.ScreenManager.AddScreen(new DebugMenuScreenL(), PlayerIndex.One));
                 host.WaitForTop<DebugMenuScreenL>();
             }
@@ -152,6 +152,22 @@ namespace MyLibrary.Tests
                 VirtualGamePad.Release(button);
                 host.WaitFor(() => GamePad.GetState(PlayerIndex.One).IsButtonUp(button), button + " up");
             }
+        }
+
+        /// <summary>
+        /// Goes to a new main menu, through the boot screen only when nobody is signed in.
+        /// </summary>
+        public static void Home(this GameHost host)
+        {
+            if (host.Get(() => Gamer.SignedInGamers.Count) == 0)
+            {
+                host.ToMainMenu();
+            }
+            else if (!(host.Top is MainMenuScreenL))
+            {
+                host.Do(() => LoadingScreen.Load(host.ScreenManager, false, null, new BackgroundScreenL(), new MainMenuScreenL()));
+            }
+            host.WaitForTop<MainMenuScreenL>();
         }
 
         /// <summary>

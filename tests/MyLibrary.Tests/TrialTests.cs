@@ -27,7 +27,7 @@ namespace MyLibrary.Tests
         [Fact]
         public void TrialSellsLockedBooksAndOpensTheOthers()
         {
-            host.ToMainMenu();
+            host.Home();
             host.Choose("Browse Books");
             host.WaitForTop<ChooseBookScreen>();
             host.Choose("Moby Dick");
@@ -39,7 +39,13 @@ namespace MyLibrary.Tests
             host.WaitForTop<ChooseBookScreen>();
 
             host.Choose("Frankenstein");
-            host.WaitFor(() => GameplayScreenL.bookFileName == "frankenstein" && host.Top is GameplayScreenL, "the book", 60);
+            host.WaitFor(() => GameplayScreenL.bookFileName == "frankenstein" && host.Screens.Any(s => s is GameplayScreenL), "the book", 60);
+            host.Frames(5);
+            if (host.Top is SlideshowScreen)
+            {
+                host.Push(Buttons.B);
+            }
+            host.WaitForTop<GameplayScreenL>();
             host.Push(Buttons.Start);
             host.WaitForTop<PauseMenuScreenL>();
             host.Choose("Return to Library");
@@ -58,7 +64,7 @@ namespace MyLibrary.Tests
         [InlineData(false)]
         public void PurchaseEntryOffersTheFullVersion(bool allowPurchase)
         {
-            host.ToMainMenu();
+            host.Home();
             host.Do(() =>
             {
                 SignedInGamer.SignOut(PlayerIndex.One);
@@ -92,7 +98,7 @@ namespace MyLibrary.Tests
         [Fact]
         public void FullVersionClosesTheSellScreenAndThanksOnce()
         {
-            host.ToMainMenu();
+            host.Home();
             host.Choose("Browse Books");
             host.WaitForTop<ChooseBookScreen>();
             host.Choose("Moby Dick");
