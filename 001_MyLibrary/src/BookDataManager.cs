@@ -260,7 +260,7 @@ namespace MyLibrary
             {
                 LoadingScreen.Load(ScreenManager, false, null, ScreenManager.GameplayScreenType);
             };
-            ScreenManager.AddScreen(popUp, null);
+            ScreenManager.AddScreenS(popUp);
         }
 
         private static bool LoadThread(object bookFileNameObject)
