@@ -27,8 +27,9 @@ namespace MyLibrary.Tests
         }
 
         /// <summary>
-        /// C A L Y P S O turns cheat mode and the debug text on; the main menu then opens the
-        /// program's debug menu on Back. Typed again, it turns both off.
+        /// C A L Y P S O turns cheat mode and the debug text on; then F toggles the fake drums, D
+        /// the debug text, and the main menu opens the program's debug menu on Back. Typed again,
+        /// the code turns cheat mode off.
         /// </summary>
         [Fact]
         public void CheatCodeOpensTheDebugMenu()
@@ -37,6 +38,10 @@ namespace MyLibrary.Tests
             host.Type(Calypso);
             Assert.True(host.Get(() => ScreenManager.cheatMode && GameConstants.displayDebugText));
             Assert.Contains("Cheat Mode enabled", host.Messages());
+            host.Type(Keys.F, Keys.D);
+            Assert.True(host.Get(() => ControllerSelectScreen.DrawFakeDrums && !GameConstants.displayDebugText));
+            Assert.Equal(new[] { "Fake Drums ON", "Debug Text OFF" }, host.Messages().TakeLast(2));
+            host.Do(() => ControllerSelectScreen.DrawFakeDrums = false);
 
             host.Push(Buttons.Back);
             host.WaitForTop<DebugMenuScreenL>();
@@ -44,7 +49,7 @@ namespace MyLibrary.Tests
             host.WaitForTop<MainMenuScreenL>();
 
             host.Type(Calypso);
-            Assert.False(host.Get(() => ScreenManager.cheatMode || GameConstants.displayDebugText));
+            Assert.False(host.Get(() => ScreenManager.cheatMode));
             host.Push(Buttons.Back);
             Assert.IsType<MainMenuScreenL>(host.Top);
         }
@@ -53,6 +58,7 @@ namespace MyLibrary.Tests
         [InlineData("Debug Text:", "Debug Text ON")]
         [InlineData("Turn on keyboard control", "Enter gameplay first.")]
         [InlineData("Load game", "This option is currently disabled")]
+        [InlineData("Check storage device", "Storage device connected, ")]
         [InlineData("Access virtual keyboard", "default text goes here")]
         [InlineData("Access virtual keyboard", "Text entry cancelled")]
         public void DebugMenuEntriesReport(string entry, string message)
@@ -62,7 +68,7 @@ namespace MyLibrary.Tests
             {
                 Guide.SimulateKeyboardCancel = message == "Text entry cancelled";
                 host.Choose(entry);
-                Assert.Equal(message, host.Messages().Last());
+                Assert.StartsWith(message, host.Messages().Last());
             }
             finally
             {
