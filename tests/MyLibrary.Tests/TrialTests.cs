@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using CalypsoHelper;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -53,6 +54,24 @@ namespace MyLibrary.Tests
             host.Push(Buttons.A);
             host.WaitForTop<MainMenuScreenL>();
             Assert.DoesNotContain(host.Screens, s => s is SellScreen);
+        }
+
+        /// <summary>
+        /// Trailers lists the three ads and Back, loads their images in the background and shows
+        /// the selected one's.
+        /// </summary>
+        [Fact]
+        public void TrailersShowTheSelectedAdsImage()
+        {
+            host.Home();
+            host.Choose("Trailers");
+            AdScreen ads = host.WaitForTop<AdScreen>();
+            Assert.Equal(4, host.Get(() => ads.Entries().Count));
+            host.WaitFor(() => (int)typeof(AdScreen).GetField("LastLoaded", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ads) == 2, "the ad images");
+            host.Push(Buttons.DPadDown);
+            Assert.Equal(1, host.Get(() => typeof(AdScreen).GetField("currentAd", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ads)));
+            host.Push(Buttons.B);
+            host.WaitForTop<MainMenuScreenL>();
         }
 
         /// <summary>
