@@ -35,22 +35,22 @@ namespace MyLibrary.Tests
         public void CheatCodeOpensTheDebugMenu()
         {
             host.Home();
-            host.Type(Calypso);
+            host.PressKey(Calypso);
             Assert.True(host.Get(() => ScreenManager.cheatMode && GameConstants.displayDebugText));
             Assert.Contains("Cheat Mode enabled", host.Messages());
-            host.Type(Keys.F, Keys.D);
+            host.PressKey(Keys.F, Keys.D);
             Assert.True(host.Get(() => ControllerSelectScreen.DrawFakeDrums && !GameConstants.displayDebugText));
             Assert.Equal(new[] { "Fake Drums ON", "Debug Text OFF" }, host.Messages().TakeLast(2));
             host.Do(() => ControllerSelectScreen.DrawFakeDrums = false);
 
-            host.Push(Buttons.Back);
+            host.Press(Buttons.Back);
             host.WaitForTop<DebugMenuScreenL>();
-            host.Push(Buttons.B);
+            host.Press(Buttons.B);
             host.WaitForTop<MainMenuScreenL>();
 
-            host.Type(Calypso);
+            host.PressKey(Calypso);
             Assert.False(host.Get(() => ScreenManager.cheatMode));
-            host.Push(Buttons.Back);
+            host.Press(Buttons.Back);
             Assert.IsType<MainMenuScreenL>(host.Top);
         }
 
@@ -64,6 +64,7 @@ namespace MyLibrary.Tests
         public void DebugMenuEntriesReport(string entry, string message)
         {
             OpenDebugMenu();
+            host.Do(() => ObneLin.PlayerManager.Reset());
             try
             {
                 Guide.SimulateKeyboardCancel = message == "Text entry cancelled";
@@ -113,11 +114,11 @@ namespace MyLibrary.Tests
             host.Choose("Avatar Expression Viewer");
             var viewer = host.WaitForTop<AvatarExpressionViewerScreen>();
             var renderer = (AvatarRenderer)typeof(AvatarExpressionViewerScreen).GetField("avatarRenderer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(viewer);
-            host.Push(Buttons.A, Buttons.RightShoulder);
+            host.Press(Buttons.A, Buttons.RightShoulder);
             host.Frames(2);
             Assert.Equal((AvatarMouth)1, renderer.LastExpression.Mouth);
             Assert.Equal((AvatarEyebrow)1, renderer.LastExpression.LeftEyebrow);
-            host.Push(Buttons.Start);
+            host.Press(Buttons.Start);
             host.WaitForTop<DebugMenuScreenL>();
         }
 
@@ -133,33 +134,11 @@ namespace MyLibrary.Tests
     }
 
     /// <summary>
-    /// Input that waits until a frame has seen each press and each release (a slow frame can
-    /// otherwise take in both at once), menu choice by entry text, and the on-screen messages.
+    /// The main menu without the boot screen, menu choice by entry text, and the on-screen
+    /// messages.
     /// </summary>
     static class HostExtensions
     {
-        public static void Type(this GameHost host, params Keys[] keys)
-        {
-            foreach (Keys key in keys)
-            {
-                SdlKeys.Send(key, true);
-                host.WaitFor(() => Keyboard.GetState().IsKeyDown(key), key + " down");
-                SdlKeys.Send(key, false);
-                host.WaitFor(() => Keyboard.GetState().IsKeyUp(key), key + " up");
-            }
-        }
-
-        public static void Push(this GameHost host, params Buttons[] buttons)
-        {
-            foreach (Buttons button in buttons)
-            {
-                VirtualGamePad.Press(button);
-                host.WaitFor(() => GamePad.GetState(PlayerIndex.One).IsButtonDown(button), button + " down");
-                VirtualGamePad.Release(button);
-                host.WaitFor(() => GamePad.GetState(PlayerIndex.One).IsButtonUp(button), button + " up");
-            }
-        }
-
         /// <summary>
         /// Goes to a new main menu, through the boot screen only when nobody is signed in.
         /// </summary>
@@ -187,7 +166,7 @@ namespace MyLibrary.Tests
                 IList<MenuEntry> entries = menu.Entries();
                 typeof(MenuScreen).GetField("selectedEntry", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(menu, entries.IndexOf(entries.First(e => e.Text == text)));
             });
-            host.Push(Buttons.A);
+            host.Press(Buttons.A);
         }
 
         public static IList<MenuEntry> Entries(this GameScreen menu)

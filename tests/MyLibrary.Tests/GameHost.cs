@@ -205,12 +205,15 @@ namespace MyLibrary.Tests
             }
         }
 
-        public void PressKey(Keys key)
+        public void PressKey(params Keys[] keys)
         {
-            SdlKeys.Send(key, true);
-            Frames(3);
-            SdlKeys.Send(key, false);
-            Frames(3);
+            foreach (Keys key in keys)
+            {
+                SdlKeys.Send(key, true);
+                Frames(3);
+                SdlKeys.Send(key, false);
+                Frames(3);
+            }
         }
 
         /// <summary>

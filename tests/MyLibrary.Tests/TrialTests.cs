@@ -34,9 +34,9 @@ namespace MyLibrary.Tests
             host.Choose("Moby Dick");
             host.WaitForTop<SellScreen>();
             int offers = Guide.MarketplaceShownCount;
-            host.Push(Buttons.X);
+            host.Press(Buttons.X);
             Assert.Equal(offers + 1, Guide.MarketplaceShownCount);
-            host.Push(Buttons.B);
+            host.Press(Buttons.B);
             host.WaitForTop<ChooseBookScreen>();
 
             host.Choose("Frankenstein");
@@ -44,14 +44,14 @@ namespace MyLibrary.Tests
             host.Frames(5);
             if (host.Top is SlideshowScreen)
             {
-                host.Push(Buttons.B);
+                host.Press(Buttons.B);
             }
             host.WaitForTop<GameplayScreenL>();
-            host.Push(Buttons.Start);
+            host.Press(Buttons.Start);
             host.WaitForTop<PauseMenuScreenL>();
             host.Choose("Return to Library");
             host.WaitForTop<MessageBoxScreen>();
-            host.Push(Buttons.A);
+            host.Press(Buttons.A);
             host.WaitForTop<MainMenuScreenL>();
             Assert.DoesNotContain(host.Screens, s => s is SellScreen);
         }
@@ -68,9 +68,9 @@ namespace MyLibrary.Tests
             AdScreen ads = host.WaitForTop<AdScreen>();
             Assert.Equal(4, host.Get(() => ads.Entries().Count));
             host.WaitFor(() => (int)typeof(AdScreen).GetField("LastLoaded", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ads) == 2, "the ad images");
-            host.Push(Buttons.DPadDown);
+            host.Press(Buttons.DPadDown);
             Assert.Equal(1, host.Get(() => typeof(AdScreen).GetField("currentAd", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ads)));
-            host.Push(Buttons.B);
+            host.Press(Buttons.B);
             host.WaitForTop<MainMenuScreenL>();
         }
 
@@ -97,7 +97,7 @@ namespace MyLibrary.Tests
                 Assert.Equal(!allowPurchase, host.Top is NotificationBoxScreen);
                 if (!allowPurchase)
                 {
-                    host.Push(Buttons.A);
+                    host.Press(Buttons.A);
                 }
             }
             finally
@@ -127,7 +127,7 @@ namespace MyLibrary.Tests
                 Guide.SimulatedFullVersion = true;
                 host.WaitForTop<NotificationBoxScreen>();
                 Assert.DoesNotContain(host.Screens, s => s is SellScreen && !s.IsExiting);
-                host.Push(Buttons.A);
+                host.Press(Buttons.A);
                 host.WaitForTop<ChooseBookScreen>();
                 host.Frames(5);
                 Assert.IsType<ChooseBookScreen>(host.Top);
