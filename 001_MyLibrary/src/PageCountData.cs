@@ -106,7 +106,7 @@ namespace MyLibrary
 			return null;
 		}
 
-		void AddInfo(string fileName, float scale, int pageCount, bool indented)
+		internal void AddInfo(string fileName, float scale, int pageCount, bool indented)
 		{
 			//look for the book
 			PageCountsForBook entry = FindPageCountEntry(fileName);

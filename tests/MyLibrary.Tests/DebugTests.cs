@@ -105,6 +105,30 @@ namespace MyLibrary.Tests
         }
 
         /// <summary>
+        /// Calculate Page Numbers paginates every book at the seven sizes, with and without
+        /// indents, and saves the counts that the chooser reads; larger type takes more pages.
+        /// </summary>
+        [Fact]
+        public void CalculatePageNumbersSavesEveryBookAtEverySize()
+        {
+            OpenDebugMenu();
+            string file = System.IO.Path.Combine(System.AppContext.BaseDirectory, "Content", "pageCountData.xml");
+            System.IO.File.Delete(file);
+            host.Choose("*Calculate Page Numbers");
+            host.WaitFor(() => host.Messages().LastOrDefault() == "Page numbers saved", "the page counts", 300);
+            var data = (PageCountData)FileManager.LoadFromTitleLocation("Content/pageCountData.xml", typeof(PageCountData));
+            Assert.Equal(host.Get(() => BookInfoManager.BookList.Select(b => b.FileName).OrderBy(n => n)), data.pageCountsForBooksList.Select(b => b.fileName).OrderBy(n => n));
+            Assert.All(data.pageCountsForBooksList, b =>
+            {
+                Assert.Equal(FontSizeScreen.numFontSizes, b.scalePageListIndented.Count);
+                Assert.Equal(FontSizeScreen.numFontSizes, b.scalePageListNotIndented.Count);
+                Assert.True(b.scalePageListIndented.First().pageCount < b.scalePageListIndented.Last().pageCount, b.fileName);
+            });
+            Assert.Equal(data.pageCountsForBooksList.Single(b => b.fileName == "frankenstein").scalePageListIndented.Single(p => p.scale == 1f).pageCount,
+                host.Get(() => PageCountData.GetPageCount("frankenstein")));
+        }
+
+        /// <summary>
         /// The viewer hands the renderer the expression its buttons set; Start leaves it.
         /// </summary>
         [Fact]

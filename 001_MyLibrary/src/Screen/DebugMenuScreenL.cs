@@ -17,8 +17,43 @@ namespace MyLibrary.Screen
             AddMenuEntry("*Cycle through all pages", OnCycle);
         }
 
+        /// <summary>
+        /// Paginates every book at every font size, with and without indents, on a background
+        /// worker and saves the counts as the pageCountData.xml that ships with the game.
+        /// </summary>
         private void OnCalculate(object sender, PlayerIndexEventArgs e)
         {
+            System.ComponentModel.BackgroundWorker worker = new System.ComponentModel.BackgroundWorker();
+            worker.DoWork += new System.ComponentModel.DoWorkEventHandler(CalculateThread);
+            worker.RunWorkerAsync();
+        }
+
+        void CalculateThread(object sender, System.ComponentModel.DoWorkEventArgs e)
+        {
+            float fontScale = SettingsL.Instance.fontScale;
+            bool indentParagraphs = SettingsL.Instance.indentParagraphs;
+            PaginatedBookHelper.OverrideThreadPause = true;
+            PageCountData pageCountData = new PageCountData();
+            foreach (bool indented in new bool[] { true, false })
+            {
+                SettingsL.Instance.indentParagraphs = indented;
+                for (int i = 0; i < FontSizeScreen.numFontSizes; i++)
+                {
+                    SettingsL.Instance.fontScale = FontSizeScreen.firstFontScale + i * FontSizeScreen.fontScaleIncrement;
+                    foreach (var bookInfo in BookInfoManager.BookList)
+                    {
+                        PaginatedBook book = new PaginatedBook();
+                        book.Load(RawBook.Load(bookInfo.FileName), bookInfo.FileName, (System.ComponentModel.BackgroundWorker)sender, null);
+                        pageCountData.AddInfo(bookInfo.FileName, SettingsL.Instance.fontScale, book.PageCount, indented);
+                    }
+                }
+            }
+            PaginatedBookHelper.OverrideThreadPause = false;
+            SettingsL.Instance.fontScale = fontScale;
+            SettingsL.Instance.indentParagraphs = indentParagraphs;
+            FileManager.SaveToTitleLocation("Content/pageCountData.xml", pageCountData);
+            PageCountData.Load();
+            Text.DisplayMessage("Page numbers saved");
         }
 
         void DisableDefaultCharacters()
