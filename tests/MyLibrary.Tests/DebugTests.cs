@@ -184,13 +184,21 @@ namespace MyLibrary.Tests
         /// </summary>
         public static void Choose(this GameHost host, string text)
         {
+            host.Select(text);
+            host.Press(Buttons.A);
+        }
+
+        /// <summary>
+        /// Highlights the top menu's entry with that text.
+        /// </summary>
+        public static void Select(this GameHost host, string text)
+        {
             host.Do(() =>
             {
                 GameScreen menu = host.Top;
                 IList<MenuEntry> entries = menu.Entries();
                 typeof(MenuScreen).GetField("selectedEntry", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(menu, entries.IndexOf(entries.First(e => e.Text == text)));
             });
-            host.Press(Buttons.A);
         }
 
         public static IList<MenuEntry> Entries(this GameScreen menu)
