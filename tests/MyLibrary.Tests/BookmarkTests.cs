@@ -43,7 +43,14 @@ namespace MyLibrary.Tests
         [Fact]
         public void BookmarksAndChaptersInAnneOfGreenGables()
         {
-            host.Do(() => SettingsL.Instance.bookmarkBooksList.RemoveAll(b => b.fileName == Anne));
+            host.Home();
+            host.Do(() =>
+            {
+                SettingsL.Instance.autosave = true;
+                SettingsL.Instance.fontScale = 1f;
+                SettingsL.Instance.indentParagraphs = true;
+                SettingsL.Instance.bookmarkBooksList.RemoveAll(b => b.fileName == Anne);
+            });
             GameplayScreenL reader = OpenAnne();
             host.Press(Buttons.A);
             host.Press(Buttons.Y);

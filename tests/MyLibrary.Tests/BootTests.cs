@@ -166,6 +166,8 @@ namespace MyLibrary.Tests
                 host.Do(() => GameConstants.Instance().MinStorageBytes = 0);
                 Environment.SetEnvironmentVariable("XNA_STORAGE_DIR", GameHost.StorageFolder);
                 System.Diagnostics.Process.Start("umount", small).WaitForExit();
+                host.ReturnToBootScreen();
+                host.ToMainMenu();
             }
         }
 

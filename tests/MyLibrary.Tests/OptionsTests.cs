@@ -40,6 +40,7 @@ namespace MyLibrary.Tests
         public void MainMenuOptionsChangeTheSizeAndIndentsWithAPreview()
         {
             host.Home();
+            host.Do(() => { SettingsL.Instance.autosave = true; SettingsL.Instance.fontScale = 1f; SettingsL.Instance.indentParagraphs = true; });
             host.Choose("Options & Help");
             OptionsScreen options = host.WaitForTop<OptionsScreen>();
             host.WaitFor(() => GameplayScreenL.bookFileName == "test" && GameplayScreenL.book.isLoaded, "the preview");

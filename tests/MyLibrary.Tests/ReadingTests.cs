@@ -31,6 +31,7 @@ namespace MyLibrary.Tests
         public void BrowseBooksSortsAndMarksRead()
         {
             ChooseBookScreen chooser = host.OpenChooser();
+            host.Do(() => SettingsL.Instance.autosave = true);
             Assert.Equal(host.Get(() => BookInfoManager.BookList.OrderBy(b => b.SortTitle, System.StringComparer.CurrentCulture).Select(b => b.ShortTitle).ToArray()), Titles(chooser));
             Assert.Equal(28, Titles(chooser).Length);
 
