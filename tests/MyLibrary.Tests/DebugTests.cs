@@ -129,6 +129,35 @@ namespace MyLibrary.Tests
         }
 
         /// <summary>
+        /// Cycle through all pages opens every book in turn, from the end of the list, at the
+        /// smallest size, and turns each to its last spread.
+        /// </summary>
+        [Fact]
+        public void CycleThroughAllPagesOpensEveryBook()
+        {
+            OpenDebugMenu();
+            string[] books = host.Get(() => BookInfoManager.BookList.Select(b => b.FileName).ToArray());
+            try
+            {
+                host.Choose("*Cycle through all pages");
+                host.WaitFor(() => GameplayScreenL.bookFileName == books[0] && BookDataManager.IsLoaded(books[0])
+                    && host.Page() == (BookDataManager.GetPageCount(books[0]) - 1) / 2 * 2, "the last spread of the last book", 600);
+                Assert.All(books, b => Assert.True(host.Get(() => BookDataManager.IsLoaded(b)), b));
+                Assert.Equal(FontSizeScreen.firstFontScale, host.Get(() => GameplayScreenL.book.currentFontSize));
+            }
+            finally
+            {
+                host.Do(() =>
+                {
+                    PaginatedBookHelper.OverrideThreadPause = false;
+                    SettingsL.Instance.fontScale = 1f;
+                    BookInfoManager.ReverseList();
+                    foreach (var f in Functions.GetEnumValues<FontManager.FontName>()) FontManager.GetFont(f).DefaultCharacter = '*';
+                });
+            }
+        }
+
+        /// <summary>
         /// The viewer hands the renderer the expression its buttons set; Start leaves it.
         /// </summary>
         [Fact]
