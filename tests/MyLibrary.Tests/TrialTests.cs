@@ -57,13 +57,19 @@ namespace MyLibrary.Tests
         }
 
         /// <summary>
-        /// Trailers lists the three ads and Back, loads their images in the background and shows
-        /// the selected one's.
+        /// Trailers lists the three ads, their titles in italics also before any book was opened,
+        /// and Back, loads their images in the background and shows the selected one's.
         /// </summary>
         [Fact]
         public void TrailersShowTheSelectedAdsImage()
         {
-            host.Home();
+            FieldInfo boldFont = typeof(MenuEntry).GetField("BoldFont", BindingFlags.NonPublic | BindingFlags.Static);
+            string lastOpenedBook = host.Get(() => SettingsL.Instance.lastOpenedBook);
+            host.Do(() => { boldFont.SetValue(null, null); SettingsL.Instance.lastOpenedBook = null; });
+            host.Do(() => host.ScreenManager.AddScreen(new MainMenuScreenL(), null));
+            host.WaitForTop<MainMenuScreenL>();
+            host.Do(() => SettingsL.Instance.lastOpenedBook = lastOpenedBook);
+            Assert.NotNull(host.Get(() => boldFont.GetValue(null)));
             host.Choose("Trailers");
             AdScreen ads = host.WaitForTop<AdScreen>();
             Assert.Equal(4, host.Get(() => ads.Entries().Count));

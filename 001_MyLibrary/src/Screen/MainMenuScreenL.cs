@@ -27,15 +27,15 @@ namespace MyLibrary.Screen
             selectedEntry = StartingEntry;
             MenuEntries[0].Text = "Browse Books";
 
+            // The continue entry and the trailers italicise titles with an <i> tag, so HTML
+            // formatting has to be on before those entries are made.
+            MenuEntry.EnableHtml(
+                FontManager.GetFont(FontManager.FontName.Bookish36),
+                FontManager.GetFont(FontManager.FontName.Bookish28));
             string book= 
                 SettingsL.Instance.lastOpenedBook;
             if (book != null)
             {
-                // The continue entry italicises the title with an <i> tag, so HTML formatting has
-                // to be on before the entry is inserted.
-                MenuEntry.EnableHtml(
-                    FontManager.GetFont(FontManager.FontName.Bookish36),
-                    FontManager.GetFont(FontManager.FontName.Bookish28));
                 string bookTitle = BookInfoManager.GetShortTitle(SettingsL.Instance.lastOpenedBook);
                 float widthOfBookTitle = ScreenManager.Font.MeasureString(bookTitle).X;
                 // "reading " is added only when the title measures under 370 pixels in the menu
