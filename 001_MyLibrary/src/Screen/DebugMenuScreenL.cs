@@ -32,23 +32,25 @@ namespace MyLibrary.Screen
         {
             float fontScale = SettingsL.Instance.fontScale;
             bool indentParagraphs = SettingsL.Instance.indentParagraphs;
+            bool overrideThreadPause = PaginatedBookHelper.OverrideThreadPause;
             PaginatedBookHelper.OverrideThreadPause = true;
             PageCountData pageCountData = new PageCountData();
-            foreach (bool indented in new bool[] { true, false })
+            foreach (var bookInfo in BookInfoManager.BookList)
             {
-                SettingsL.Instance.indentParagraphs = indented;
-                for (int i = 0; i < FontSizeScreen.numFontSizes; i++)
+                RawBook rawBook = RawBook.Load(bookInfo.FileName);
+                foreach (bool indented in new bool[] { true, false })
                 {
-                    SettingsL.Instance.fontScale = FontSizeScreen.firstFontScale + i * FontSizeScreen.fontScaleIncrement;
-                    foreach (var bookInfo in BookInfoManager.BookList)
+                    SettingsL.Instance.indentParagraphs = indented;
+                    for (int i = 0; i < FontSizeScreen.numFontSizes; i++)
                     {
+                        SettingsL.Instance.fontScale = FontSizeScreen.multiplierCalculator(i);
                         PaginatedBook book = new PaginatedBook();
-                        book.Load(RawBook.Load(bookInfo.FileName), bookInfo.FileName, (System.ComponentModel.BackgroundWorker)sender, null);
+                        book.Load(rawBook, bookInfo.FileName, (System.ComponentModel.BackgroundWorker)sender, null);
                         pageCountData.AddInfo(bookInfo.FileName, SettingsL.Instance.fontScale, book.PageCount, indented);
                     }
                 }
             }
-            PaginatedBookHelper.OverrideThreadPause = false;
+            PaginatedBookHelper.OverrideThreadPause = overrideThreadPause;
             SettingsL.Instance.fontScale = fontScale;
             SettingsL.Instance.indentParagraphs = indentParagraphs;
             FileManager.SaveToTitleLocation("Content/pageCountData.xml", pageCountData);

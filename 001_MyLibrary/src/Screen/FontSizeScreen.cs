@@ -18,7 +18,7 @@ namespace MyLibrary.Screen
 
         bool ingame = true;
 
-        float multiplierCalculator(int i)
+        internal static float multiplierCalculator(int i)
         {
             return firstFontScale + i * fontScaleIncrement;
         }
