@@ -133,11 +133,13 @@ namespace MyLibrary.Tests
             Assert.Equal(3, session.PrivateGamerSlots);
             Assert.True(session.AllowHostMigration);
             Assert.Equal(PlayerIndex.One, session.LocalGamers.Single().PlayerIndex);
-            host.Do(() =>
-            {
-                host.Game.Services.RemoveService(typeof(NetworkSession));
-                host.ScreenManager.GetScreens().Where(s => !(s is MyLibrary.Screen.MainMenuScreenL) && !(s is BackgroundScreen)).ToList().ForEach(s => host.ScreenManager.RemoveScreen(s));
-            });
+            host.Do(() => host.Game.Services.RemoveService(typeof(NetworkSession)));
+            host.Press(Buttons.A);
+            host.WaitForTop<RoomSizeMenuScreen>();
+            host.Press(Buttons.B);
+            host.WaitForTop<CreateOrFindSessionScreen>();
+            host.Press(Buttons.B);
+            host.WaitForTop<OnlineMenuScreen>();
         }
 
         public static IEnumerable<object[]> Errors()

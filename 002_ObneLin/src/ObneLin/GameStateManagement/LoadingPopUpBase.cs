@@ -20,7 +20,7 @@ namespace ObneLin.GameStateManagement
 
     /// <summary>
     /// A popup that shows its message over the darkened screens beneath while an operation runs;
-    /// subclasses call OnLoadComplete when it is done, which raises OperationCompleted.
+    /// subclasses call OnLoadComplete when it is done, which raises OperationCompleted and exits.
     /// </summary>
     public class LoadingPopUpBase : GameScreen
     {
@@ -47,6 +47,7 @@ namespace ObneLin.GameStateManagement
             {
                 OperationCompleted(this, new OperationCompletedEventArgs(asyncResult));
             }
+            ExitScreen();
         }
 
         public override void Draw(GameTime gameTime)
