@@ -185,14 +185,15 @@ namespace MyLibrary.Tests
         }
 
         /// <summary>
-        /// Presses and releases a button, each change held until the game has read it.
+        /// Presses and releases a button, each change held until the game has read it. The game
+        /// thread releases it after the first update that read the press, so a slow frame's run of
+        /// catch-up updates cannot hold it into the menus' auto-repeat.
         /// </summary>
         public void Press(Buttons button)
         {
             VirtualGamePad.Press(button);
             VirtualGamePad.WaitUntilSeen(5000);
-            Frames(2);
-            VirtualGamePad.Release(button);
+            Do(() => VirtualGamePad.Release(button));
             VirtualGamePad.WaitUntilSeen(5000);
             Frames(2);
         }

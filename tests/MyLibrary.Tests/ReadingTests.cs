@@ -192,6 +192,8 @@ namespace MyLibrary.Tests
         {
             GameplayScreenL screen = host.WaitForTop<GameplayScreenL>(60);
             host.WaitFor(() => !(bool)typeof(GameplayScreenL).GetField("waitForPagination", Private).GetValue(screen), "the saved place", 60);
+            // Turning stops at the last page paginated so far, so the tests turn once the whole book is.
+            host.WaitFor(() => GameplayScreenL.book.isLoaded, "the whole book", 120);
             return screen;
         }
 
