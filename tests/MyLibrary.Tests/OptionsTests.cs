@@ -87,7 +87,6 @@ namespace MyLibrary.Tests
             host.Choose("Frankenstein");
             host.WaitForReading();
             Assert.Equal(1.5f, host.Get(() => GameplayScreenL.book.currentFontSize));
-            host.WaitFor(() => GameplayScreenL.book.isLoaded, "Frankenstein at 36", 60);
             Assert.Equal(host.Get(() => PageCountData.GetPageCount("frankenstein")), host.Get(() => GameplayScreenL.book.PageCount));
             host.Do(() => { SettingsL.Instance.fontScale = 1f; SettingsL.Instance.indentParagraphs = true; });
         }
