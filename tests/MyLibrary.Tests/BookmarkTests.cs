@@ -78,7 +78,9 @@ namespace MyLibrary.Tests
             host.Press(Buttons.DPadUp, Buttons.A);
             host.Frames(2);
             Assert.Equal(8, host.Page());
-            host.Press(Buttons.B, Buttons.B);
+            host.Press(Buttons.B);
+            host.WaitForTop<PauseMenuScreenL>();
+            host.Press(Buttons.B);
             host.WaitForTop<GameplayScreenL>();
 
             host.Press(Buttons.Back);
