@@ -31,6 +31,7 @@ namespace Stubs
         static delegate* unmanaged[Cdecl]<IntPtr> getError;
         static delegate* unmanaged[Cdecl]<IntPtr, int, byte> getButton;
         static delegate* unmanaged[Cdecl]<IntPtr, int, short> getAxis;
+        static delegate* unmanaged[Cdecl]<void> joystickUpdate;
         static int lastButton = -1, lastAxis = -1;
         static short lastValue;
 
@@ -208,6 +209,16 @@ namespace Stubs
         }
 
         /// <summary>
+        /// Hands the changes so far to SDL at once (SDL_JoystickUpdate), so the next
+        /// GamePad.GetState reads them without waiting for the next event pump. Call it on the
+        /// thread that runs the game.
+        /// </summary>
+        public static void Apply()
+        {
+            joystickUpdate();
+        }
+
+        /// <summary>
         /// Waits until the program's SDL has taken in the last change, at its next event pump,
         /// so that a press lasts at least one frame however slowly the frames come.
         /// </summary>
@@ -276,6 +287,7 @@ namespace Stubs
                         getError = (delegate* unmanaged[Cdecl]<IntPtr>)NativeLibrary.GetExport(library, "SDL_GetError");
                         getButton = (delegate* unmanaged[Cdecl]<IntPtr, int, byte>)NativeLibrary.GetExport(library, "SDL_JoystickGetButton");
                         getAxis = (delegate* unmanaged[Cdecl]<IntPtr, int, short>)NativeLibrary.GetExport(library, "SDL_JoystickGetAxis");
+                        joystickUpdate = (delegate* unmanaged[Cdecl]<void>)NativeLibrary.GetExport(library, "SDL_JoystickUpdate");
                         return true;
                     }
                 }

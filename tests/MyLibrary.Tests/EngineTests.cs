@@ -208,6 +208,7 @@ namespace MyLibrary.Tests
             host.Press(Buttons.A);
             host.WaitForTop<NotificationBoxScreen>();
             host.Press(Buttons.A);
+            host.WaitForTop<ChangeProfileMenuScreen>();
             host.Press(Buttons.B);
             host.WaitForTop<MyLibrary.Screen.MainMenuScreenL>();
         }

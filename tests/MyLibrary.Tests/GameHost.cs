@@ -85,7 +85,8 @@ namespace MyLibrary.Tests
             public override void Update(GameTime gameTime)
             {
                 host.started.Set();
-                while (host.work.TryDequeue(out Action action))
+                // Work queued while this runs waits for the next update.
+                for (int count = host.work.Count; count > 0 && host.work.TryDequeue(out Action action); count--)
                 {
                     action();
                 }
@@ -176,25 +177,25 @@ namespace MyLibrary.Tests
         }
 
         /// <summary>
-        /// Waits until the topmost screen is a T that has finished transitioning on.
+        /// Waits until the topmost screen is a T that has finished transitioning on, with no
+        /// screen above it still fading out and holding the input.
         /// </summary>
         public T WaitForTop<T>(double seconds = 15) where T : GameScreen
         {
-            WaitFor(() => Top is T && Top.ScreenState == ScreenState.Active, typeof(T).Name, seconds);
+            WaitFor(() => ScreenManager.GetScreens().LastOrDefault() is T top && top.ScreenState == ScreenState.Active, typeof(T).Name, seconds);
             return (T)Top;
         }
 
         /// <summary>
-        /// Presses and releases a button, each change held until the game has read it. The game
-        /// thread releases it after the first update that read the press, so a slow frame's run of
-        /// catch-up updates cannot hold it into the menus' auto-repeat.
+        /// Presses a button for one update: the game thread presses it between two updates and
+        /// releases it after the next, each change handed to SDL at once, so a slow frame's run
+        /// of catch-up updates (all after one event pump) cannot hold it into the menus'
+        /// auto-repeat.
         /// </summary>
         public void Press(Buttons button)
         {
-            VirtualGamePad.Press(button);
-            VirtualGamePad.WaitUntilSeen(5000);
-            Do(() => VirtualGamePad.Release(button));
-            VirtualGamePad.WaitUntilSeen(5000);
+            Do(() => { VirtualGamePad.Press(button); VirtualGamePad.Apply(); });
+            Do(() => { VirtualGamePad.Release(button); VirtualGamePad.Apply(); });
             Frames(2);
         }
 

@@ -130,7 +130,7 @@ namespace MyLibrary.Tests
             host.WaitForTop<SellScreen>();
             try
             {
-                Guide.SimulatedFullVersion = true;
+                host.Do(() => Guide.SimulatedFullVersion = true);
                 host.WaitForTop<NotificationBoxScreen>();
                 Assert.DoesNotContain(host.Screens, s => s is SellScreen && !s.IsExiting);
                 host.Press(Buttons.A);
