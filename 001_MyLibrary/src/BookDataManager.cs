@@ -23,11 +23,10 @@ namespace MyLibrary
         static Dictionary<string, BookData> bookDataDictionary;
 
         /// <summary>
-        /// Volatile makes reads fresh, but ++ and -- from several threads are not atomic.
+        /// Volatile makes reads fresh; changes go through Interlocked, as several threads make them.
         /// </summary>
         static volatile int numPauseBackgroundRequests;
         static volatile int numPauseAllRequests;
-        static System.ComponentModel.BackgroundWorker paginationWorker;
         static string pendingPagination;
 
 
@@ -44,6 +43,7 @@ namespace MyLibrary
             public bool paginated { get { return paginatedBook.isLoaded; } }
             public bool isPaginating { get { return paginatedBook.isPaginating; } set { paginatedBook.isPaginating = value; } }
             public PaginatedBook paginatedBook = new PaginatedBook();
+            public System.ComponentModel.BackgroundWorker paginationWorker;
 
             public BookData(string fileName)
             {
@@ -111,33 +111,38 @@ namespace MyLibrary
         }
         private static void LoadRawBook(BookData bookData)
         {
-            if (!bookData.rawBookLoaded)
+            // The lock makes a second thread wait for the first load instead of loading the same
+            // file twice.
+            lock (bookData)
             {
-                // These flags let other threads wait on rawBookLoaded instead of loading the same
-                // file twice.
-                bookData.isLoadingRawBook = true;
-                bookData.rawBook = RawBook.Load(bookData.fileName);
-                bookData.rawBookLoaded = true;
-                bookData.isLoadingRawBook = false;
+                if (!bookData.rawBookLoaded)
+                {
+                    // These flags let other threads wait on rawBookLoaded.
+                    bookData.isLoadingRawBook = true;
+                    bookData.rawBook = RawBook.Load(bookData.fileName);
+                    bookData.rawBookLoaded = true;
+                    bookData.isLoadingRawBook = false;
+                }
             }
         }
 
         static volatile Stack<string> paginationStack = new Stack<string>();
         private static void StartPaginationWorker(BookData bookData)
         {
-            paginationStack.Push(bookData.fileName);
-            // A new worker replaces the stored one, so CancelAsync only reaches the latest
-            // pagination.
-            paginationWorker = new System.ComponentModel.BackgroundWorker();
-            paginationWorker.WorkerSupportsCancellation = true;
-            paginationWorker.DoWork += new System.ComponentModel.DoWorkEventHandler(PaginateThread);
-            paginationWorker.RunWorkerAsync(bookData);
+            lock (paginationStack)
+                paginationStack.Push(bookData.fileName);
+            // Each book keeps its own worker, so CancelAsync reaches that book's pagination.
+            bookData.paginationWorker = new System.ComponentModel.BackgroundWorker();
+            bookData.paginationWorker.WorkerSupportsCancellation = true;
+            bookData.paginationWorker.DoWork += new System.ComponentModel.DoWorkEventHandler(PaginateThread);
+            bookData.paginationWorker.RunWorkerAsync(bookData);
         }
 
         public static void PriorityLoad(string fileName)
         {
-            // Holds off bulk loading; decremented when the pagination thread ends.
-            numPauseAllRequests++;
+            // Holds off bulk loading; decremented when the pagination thread ends, or below when
+            // this book's pagination is already running.
+            System.Threading.Interlocked.Increment(ref numPauseAllRequests);
             BookData bookData = bookDataDictionary[fileName];
             if (!bookData.isLoadingRawBook)
             {
@@ -151,6 +156,8 @@ namespace MyLibrary
             }
             if (!bookData.isPaginating)
                 StartPaginationWorker(bookData);
+            else
+                System.Threading.Interlocked.Decrement(ref numPauseAllRequests);
         }
 
 
@@ -164,8 +171,9 @@ namespace MyLibrary
             PaginateBook(bookData, worker);
             // Runs after cancelled or completed pagination alike, so each start balances one
             // increment.
-            numPauseAllRequests--;
-            paginationStack.Pop();
+            System.Threading.Interlocked.Decrement(ref numPauseAllRequests);
+            lock (paginationStack)
+                paginationStack.Pop();
             if (worker.CancellationPending)
             {
                 e.Cancel = true;
@@ -183,6 +191,7 @@ namespace MyLibrary
             if (!bookData.paginated || bookData.repaginationFlag)
             {
                 bookData.isPaginating = true;
+                bookData.repaginationFlag = false;
                 bookData.paginatedBook.Load(bookData.rawBook, bookData.fileName, worker, paginationStack);
                 bookData.isPaginating = false;
             }
@@ -190,17 +199,18 @@ namespace MyLibrary
 
         public static void ForceRepaginate(string fileName)
         {
-            numPauseAllRequests++;
+            System.Threading.Interlocked.Increment(ref numPauseAllRequests);
             BookData bookData = bookDataDictionary[fileName];
             //cancel existing thread
             if (bookData.isPaginating)
             {
                 // Cancellation only lands at the helper's per-element check, so waiting may last
-                // until that check.
+                // until that check, or until the worker ends having passed its last check.
                 bookData.paginatedBook.beingAborted = true;
-                paginationWorker.CancelAsync();
-                while (bookData.paginatedBook.beingAborted)
+                bookData.paginationWorker.CancelAsync();
+                while (bookData.paginatedBook.beingAborted && bookData.isPaginating)
                 { System.Threading.Thread.Sleep(100); }
+                bookData.paginatedBook.beingAborted = false;
             }
             // Set before the worker starts so a PriorityLoad arriving meanwhile does not start a
             // second worker.

@@ -96,11 +96,11 @@ namespace MyLibrary
         public void Wipe()
         {
             isLoaded = false;
-            lastPaginatedElement = 0;
             chapterList = new List<ChapterInfo>();
             HeadingList = new List<ChapterInfo>(); //SigChap
             lock (pageLock)
             {
+                lastPaginatedElement = 0;
                 pageList = new List<Page>();
             }
         }
@@ -149,13 +149,13 @@ namespace MyLibrary
             lock (pageLock)
             {
                 pageList.Add(page);
-            }
-            //Track the last element to be paginated for loadbooksscreen.
-            int elementId = GetLastElementId(pageList.Count - 1);
-            // Element ids grow through the book, so only a larger id advances the progress marker.
-            if (elementId > lastPaginatedElement)
-            {
-                lastPaginatedElement = elementId;
+                //Track the last element to be paginated for loadbooksscreen.
+                int elementId = GetLastElementId(pageList.Count - 1);
+                // Element ids grow through the book, so only a larger id advances the progress marker.
+                if (elementId > lastPaginatedElement)
+                {
+                    lastPaginatedElement = elementId;
+                }
             }
         }
 

@@ -417,8 +417,8 @@ namespace MyLibrary
                     if (!OverrideThreadPause)
                     {
                         // Blocks the worker, polling every two seconds, until this book is open
-                        // and the reader screen is active.
-                        while (fileName != Screen.GameplayScreenL.bookFileName || !Screen.GameplayScreenL.ActiveFlag)
+                        // and the reader screen is active, or the pagination is cancelled.
+                        while ((fileName != Screen.GameplayScreenL.bookFileName || !Screen.GameplayScreenL.ActiveFlag) && !worker.CancellationPending)
                         { System.Threading.Thread.Sleep(2000); }
                     }
                 }  //foreach

@@ -65,11 +65,15 @@ namespace MyLibrary.Tests
             Assert.Equal("No", Secondary(options, "Indent Paragraphs"));
             host.WaitFor(() => GameplayScreenL.book.isLoaded && !GameplayScreenL.book.Indents, "the preview without indents");
             Assert.False(host.Get(() => FirstLineOf(3).StartsWith(" ")));
+            Page previewPage = host.Get(() => GameplayScreenL.book.GetPage(0));
 
             host.Choose("Acknowledgments");
             host.WaitFor(() => GameplayScreenL.bookFileName == "acknowledgments" && GameplayScreenL.book.isLoaded, "the acknowledgments");
             host.Choose("Acknowledgments");
             Assert.Equal("test", host.Get(() => GameplayScreenL.bookFileName));
+            host.Frames(60);
+            host.WaitFor(() => GameplayScreenL.book.isLoaded, "the preview");
+            Assert.Same(previewPage, host.Get(() => GameplayScreenL.book.GetPage(0)));
 
             host.Press(Buttons.B);
             host.WaitForTop<MainMenuScreenL>();

@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using Microsoft.Xna.Framework.Input;
 using MyLibrary.Screen;
 using ObneLin.GameStateManagement;
@@ -170,6 +172,45 @@ namespace MyLibrary.Tests
             int heading = book.GetPageWithElement(4);
             Assert.Equal(4, book.GetElementId(heading));
             Assert.True(book.GetPage(heading - 1).PercentFullAfterAddingText(1, RawBook.ElementName.h1) > .67f);
+        }
+
+        static int PauseRequests()
+        {
+            return (int)typeof(BookDataManager).GetField("numPauseAllRequests", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        }
+
+        /// <summary>
+        /// Books paginating in the background while none is open: a second PriorityLoad of one
+        /// holds bulk loading no longer than its worker runs; ForceRepaginate of the older one
+        /// cancels its own paused worker and returns, and the newer one goes on.
+        /// </summary>
+        [Fact]
+        public void BackgroundPaginationsHoldBulkLoadingOnceAndCancelTheirOwnBook()
+        {
+            host.Home();
+            int pauseRequests = PauseRequests();
+            try
+            {
+                host.Do(() => BookDataManager.PriorityLoad("modestProposal"));
+                host.WaitFor(() => BookDataManager.GetBook("modestProposal").isPaginating, "A Modest Proposal paginating");
+                host.Do(() => BookDataManager.PriorityLoad("modestProposal"));
+                host.Do(() => BookDataManager.PriorityLoad("sleepyHollow"));
+                host.WaitFor(() => BookDataManager.GetBook("sleepyHollow").isPaginating, "Sleepy Hollow paginating");
+
+                Task force = Task.Run(() => BookDataManager.ForceRepaginate("modestProposal"));
+                Assert.True(force.Wait(TimeSpan.FromSeconds(15)), "ForceRepaginate did not return");
+                host.Frames(30);
+                Assert.True(host.Get(() => BookDataManager.GetBook("sleepyHollow").isPaginating && !BookDataManager.IsLoaded("sleepyHollow")));
+            }
+            finally
+            {
+                // A paused worker waits for its book to open; started again without pauses, each ends.
+                PaginatedBookHelper.OverrideThreadPause = true;
+                Task.Run(() => { BookDataManager.ForceRepaginate("modestProposal"); BookDataManager.ForceRepaginate("sleepyHollow"); }).Wait(TimeSpan.FromSeconds(30));
+                host.WaitFor(() => BookDataManager.IsLoaded("modestProposal") && BookDataManager.IsLoaded("sleepyHollow"), "the paginations to end", 60);
+                PaginatedBookHelper.OverrideThreadPause = false;
+            }
+            host.WaitFor(() => PauseRequests() == pauseRequests, "bulk loading to be held as before");
         }
     }
 
