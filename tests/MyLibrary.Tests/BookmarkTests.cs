@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using MyLibrary.Screen;
 using ObneLin.GameStateManagement;
@@ -150,6 +151,35 @@ namespace MyLibrary.Tests
             host.Do(() => { SettingsL.Instance.AddBookmark("styles", 1); SettingsL.Instance.AddBookmark("styles", 2); });
             Assert.True(host.Get(() => book.HasBookmark(true, 0, 1)));
             Assert.Equal(new[] { 3 }, host.Get(() => SettingsL.Instance.GetBookmarks("styles")));
+        }
+
+        /// <summary>
+        /// The chapter list of a book with no contents and no headings, as the acknowledgments
+        /// paginate, opens with no chapter entries and closes with B.
+        /// </summary>
+        [Fact]
+        public void ChapterListOfABookWithoutChaptersOpensEmpty()
+        {
+            host.Home();
+            string reading = host.Get(() => GameplayScreenL.bookFileName);
+            PaginatedBookHelper.OverrideThreadPause = true;
+            try
+            {
+                host.Do(() => BookDataManager.PriorityLoad("acknowledgments"));
+                host.WaitFor(() => BookDataManager.IsLoaded("acknowledgments"), "the acknowledgments");
+            }
+            finally
+            {
+                PaginatedBookHelper.OverrideThreadPause = false;
+            }
+            host.Do(() => SettingsL.Instance.bookmarkBooksList.RemoveAll(b => b.fileName == "acknowledgments"));
+            host.Do(() => { GameplayScreenL.bookFileName = "acknowledgments"; host.ScreenManager.AddScreen(new ChapterSelectScreen(0, false), PlayerIndex.One); });
+            ChapterSelectScreen chapters = host.WaitForTop<ChapterSelectScreen>();
+            host.Frames(5);
+            Assert.Empty(host.Get(() => chapters.Entries().ToList()));
+            host.Press(Buttons.B);
+            host.WaitForTop<MainMenuScreenL>();
+            host.Do(() => GameplayScreenL.bookFileName = reading);
         }
     }
 }

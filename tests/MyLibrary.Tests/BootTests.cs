@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using CalypsoHelper;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using MyLibrary.Screen;
@@ -25,7 +26,8 @@ namespace MyLibrary.Tests
         /// <summary>
         /// The company logo leads to "Press Start" after 6 s; there Start (from the virtual
         /// controller) signs a profile in, picks the storage device and saves new settings.
-        /// Signing that profile out shows the notice, whose OK returns to the title screen.
+        /// Signing that profile out shows the notice, whose OK returns to the title screen. The
+        /// title screen has the logo on its desk, the librarian's desk behind the menu has none.
         /// </summary>
         [Fact]
         public void StartAtPressStartSignsInAndReachesTheMainMenu()
@@ -37,9 +39,12 @@ namespace MyLibrary.Tests
             Assert.Contains("You have signed out", host.TopMessage);
             host.Press(Buttons.A);
             host.WaitForTop<BootScreen>();
+            host.Do(() => BackgroundScreenL.ActiveLayout = BackgroundScreenL.Layout.TitleScreen);
+            Assert.Equal(new Color(140, 109, 70), host.Pixel(1500, 860));
 
             host.Press(Buttons.Start);
             host.WaitForTop<MainMenuScreenL>();
+            Assert.Equal(new Color(107, 79, 58), host.Pixel(1500, 860));
             Assert.Single(host.Get(() => Gamer.SignedInGamers.ToList()));
             Assert.True(File.Exists(SettingsFile));
         }

@@ -26,6 +26,7 @@ namespace MyLibrary.Tests
         public static readonly string StorageFolder = Path.Combine(Path.GetTempPath(), "mylibrary-tests-" + Environment.ProcessId);
 
         readonly ConcurrentQueue<Action> work = new ConcurrentQueue<Action>();
+        readonly ConcurrentQueue<Action> drawWork = new ConcurrentQueue<Action>();
         readonly Thread thread;
         readonly ManualResetEventSlim started = new ManualResetEventSlim();
         Exception failure;
@@ -80,6 +81,7 @@ namespace MyLibrary.Tests
             {
                 this.host = host;
                 UpdateOrder = int.MaxValue;
+                DrawOrder = int.MaxValue;
             }
 
             public override void Update(GameTime gameTime)
@@ -94,6 +96,10 @@ namespace MyLibrary.Tests
 
             public override void Draw(GameTime gameTime)
             {
+                while (host.drawWork.TryDequeue(out Action action))
+                {
+                    action();
+                }
                 Interlocked.Increment(ref host.frames);
             }
         }
@@ -137,6 +143,20 @@ namespace MyLibrary.Tests
         public void Do(Action action)
         {
             Get(() => { action(); return true; });
+        }
+
+        /// <summary>
+        /// The colour of a pixel of the next frame, once the game has drawn it.
+        /// </summary>
+        public Color Pixel(int x, int y)
+        {
+            Color[] pixel = new Color[1];
+            using (var done = new ManualResetEventSlim())
+            {
+                drawWork.Enqueue(() => { Game.GraphicsDevice.GetBackBufferData(new Rectangle(x, y, 1, 1), pixel, 0, 1); done.Set(); });
+                Assert.True(done.Wait(TimeSpan.FromSeconds(30)), "The game did not draw.");
+            }
+            return pixel[0];
         }
 
         public void Frames(int count)

@@ -95,7 +95,7 @@ namespace MyLibrary.Screen
 			}
 
 			//the logo, if applicable
-			if (ActiveLayout == Layout.Librarian)
+			if (ActiveLayout == Layout.TitleScreen)
 			{
 				DrawFunctions.Draw(logoTexture, screenX + 480, screenY + 245, .55f);
 			}

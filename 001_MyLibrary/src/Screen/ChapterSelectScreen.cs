@@ -140,7 +140,8 @@ namespace MyLibrary.Screen
                     return;
                 }
             }
-            selectedEntry = MenuEntries.Count - 1;
+            // A book with no chapters starts on the first entry, not before it.
+            selectedEntry = Math.Max(MenuEntries.Count - 1, 0);
         }
 
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
@@ -149,8 +150,8 @@ namespace MyLibrary.Screen
             if (usingHeadings == false)
             {
                 // Only polls while the last chapter is still pending; once it has a page number
-                // every earlier one has been filled in.
-                if (MenuEntries[LastChapterEntry].SecondaryText == loadingString)
+                // every earlier one has been filled in. A book with no chapters has none to poll.
+                if (LastChapterEntry >= 0 && MenuEntries[LastChapterEntry].SecondaryText == loadingString)
                 {
                     //first we check if the book is still lazy loading the chapterList.
                     for (int i = 0; i <= LastChapterEntry; i++)

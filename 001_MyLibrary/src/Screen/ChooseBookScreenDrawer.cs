@@ -33,7 +33,8 @@ namespace MyLibrary.Screen
             sortButtonTexture = content.Load<Texture2D>("Textures/Buttons/YButton");
 
             // Covers load on a background worker, so the lists can still be empty or half filled
-            // while Draw runs. Draw checks the count and uses TryGetValue for that reason.
+            // while Draw runs. Draw checks the count and uses TryGetValue for that reason, and
+            // both sides hold the textures lock while they touch the list or the dictionary.
             BackgroundWorker bw = new BackgroundWorker();
             bw.DoWork += LoadContentThread;
             bw.RunWorkerAsync();
@@ -41,8 +42,13 @@ namespace MyLibrary.Screen
 
         void LoadContentThread(object sender, DoWorkEventArgs e)
         {
-            defaultTextures.Add(Content.Load<Texture2D>("Textures/greenCover"));
-            defaultTextures.Add(Content.Load<Texture2D>("Textures/redCover"));
+            Texture2D greenCover = Content.Load<Texture2D>("Textures/greenCover");
+            Texture2D redCover = Content.Load<Texture2D>("Textures/redCover");
+            lock (textures)
+            {
+                defaultTextures.Add(greenCover);
+                defaultTextures.Add(redCover);
+            }
 
             foreach (BookInfoManager.BookInfo b in BookInfoManager.BookList)
             {
@@ -50,8 +56,10 @@ namespace MyLibrary.Screen
                 // file name.
                 if (b.coverTextureScale != 0)
                 {
-                    textures.Add(b.FileName, Content.Load<Texture2D>(
-                        "Textures/" + b.FileName));
+                    Texture2D cover = Content.Load<Texture2D>(
+                        "Textures/" + b.FileName);
+                    lock (textures)
+                        textures.Add(b.FileName, cover);
                 }
             }
         }
@@ -105,10 +113,11 @@ namespace MyLibrary.Screen
 
                 c = GetTextColor(true, selectedEntry);
 
-                if (textures.TryGetValue(book.FileName, out tex))
-                    DrawFunctions.DrawCentered(tex,
-                        x, (int)(Functions.PercentOfHeight(.05)
-                        + tex.Height / 2 * texScale), texScale);
+                lock (textures)
+                    if (textures.TryGetValue(book.FileName, out tex))
+                        DrawFunctions.DrawCentered(tex,
+                            x, (int)(Functions.PercentOfHeight(.05)
+                            + tex.Height / 2 * texScale), texScale);
             }
             else
             {
@@ -123,18 +132,19 @@ namespace MyLibrary.Screen
                 // Even positions get the first placeholder at scale 2, odd ones the second at
                 // scale 1.
                 int texIndex = selectedEntry % 2;
-                if (defaultTextures.Count > texIndex)
-                {
-                    tex = defaultTextures[texIndex];
+                lock (textures)
+                    if (defaultTextures.Count > texIndex)
+                    {
+                        tex = defaultTextures[texIndex];
 
-                    if (texIndex == 0)
-                        texScale = 2f;
-                    else
-                        texScale = 1f;
-                    DrawFunctions.DrawCentered(tex,
-                        x, (int)(Functions.PercentOfHeight(.05)
-                        + tex.Height / 2 * texScale), texScale);
-                }
+                        if (texIndex == 0)
+                            texScale = 2f;
+                        else
+                            texScale = 1f;
+                        DrawFunctions.DrawCentered(tex,
+                            x, (int)(Functions.PercentOfHeight(.05)
+                            + tex.Height / 2 * texScale), texScale);
+                    }
 
                 x += Functions.PercentOfWidth(.01);
                 string[] lines = paddedTitle.Split('\n');
