@@ -82,6 +82,67 @@ namespace MyLibrary.Tests
             host.WaitForTop<MyLibrary.Screen.MainMenuScreenL>();
         }
 
+        /// <summary>
+        /// With seven saves the list scrolls; deleting the last one while it is the bottom row
+        /// leaves six, drawn from the same top row.
+        /// </summary>
+        [Fact]
+        public void LoadScreenDeletesTheLastSaveWhileScrolledToIt()
+        {
+            host.ToMainMenu();
+            string folder = Directory.CreateDirectory(Path.Combine(GameHost.StorageFolder, "Classic Works Library")).FullName;
+            var serializer = new XmlSerializer(typeof(SaveGameDescription));
+            for (int day = 1; day <= 7; day++)
+            {
+                File.WriteAllText(Path.Combine(folder, "ScrollSaveGame" + day + ".xml"), "data");
+                using (Stream stream = File.Create(Path.Combine(folder, "ScrollSaveGameDescription" + day + ".xml")))
+                {
+                    serializer.Serialize(stream, new SaveGameDescription { ChapterName = "Day " + day, FileName = "ScrollSaveGame" + day + ".xml", Timestamp = new DateTime(2020, 1, day) });
+                }
+            }
+            try
+            {
+                host.Do(() => host.ScreenManager.AddScreen(new LoadGameScreen("Load?", "Scroll", "Scroll game"), PlayerIndex.One));
+                host.WaitForTop<LoadGameScreen>();
+                host.WaitFor(() => SaveLoadManager.SaveGameDescriptions.Count == 7, "the seven saves");
+                host.Press(Buttons.DPadUp, Buttons.Back);
+                host.WaitForTop<MessageBoxScreen>();
+                host.Press(Buttons.A);
+                host.WaitFor(() => SaveLoadManager.SaveGameDescriptions.Count == 6, "the delete");
+                host.WaitForTop<LoadGameScreen>();
+                host.Frames(5);
+                Assert.Equal(new[] { "Day 7", "Day 6", "Day 5", "Day 4", "Day 3", "Day 2" }, host.Get(() => SaveLoadManager.SaveGameDescriptions.Select(d => d.ChapterName).ToList()));
+                host.Press(Buttons.B);
+                host.WaitForTop<MyLibrary.Screen.MainMenuScreenL>();
+            }
+            finally
+            {
+                foreach (string file in Directory.GetFiles(folder, "Scroll*"))
+                {
+                    File.Delete(file);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The fonts load again after they were unloaded, as when the graphics device is lost.
+        /// </summary>
+        [Fact]
+        public void FontsLoadAgainAfterAnUnload()
+        {
+            host.Do(() => { FontManager.UnloadContent(); FontManager.LoadContent(host.Game.Content); });
+            Assert.NotNull(host.Get(() => FontManager.GetFont(FontManager.FontName.MenuFont)));
+        }
+
+        /// <summary>
+        /// A two-second shimmer is brightest halfway through its cycle.
+        /// </summary>
+        [Fact]
+        public void ShimmerCyclesOverTheTimeItIsGiven()
+        {
+            Assert.Equal(Color.White, Functions.Shimmer(new GameTime(TimeSpan.FromMilliseconds(1000), TimeSpan.Zero), 2000));
+        }
+
         [Fact]
         public void LoadScreenListsTitleLocationSavesFromContentNewestFirst()
         {

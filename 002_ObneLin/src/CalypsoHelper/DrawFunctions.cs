@@ -116,7 +116,9 @@ namespace CalypsoHelper {
         public static void DrawFullScreen(SpriteBatch spriteBatch, Texture2D texture) {
             // The scale is the actual width over the texture width, so the texture fills the
             // width. Height follows the texture's aspect ratio and may crop or leave bars.
-            DrawFunctions.DrawCentered(spriteBatch, texture, new Vector2(GameConstants.Instance().ActualScreenWidth / 2, GameConstants.Instance().ActualScreenHeight / 2), Color.White, (float)GameConstants.Instance().ActualScreenWidth / texture.Width);
+            // DrawCentered multiplies by DisplayScale, so the actual sizes are divided by it here.
+            float displayScale = GameConstants.Instance().DisplayScale;
+            DrawFunctions.DrawCentered(spriteBatch, texture, new Vector2(GameConstants.Instance().ActualScreenWidth / 2, GameConstants.Instance().ActualScreenHeight / 2) / displayScale, Color.White, (float)GameConstants.Instance().ActualScreenWidth / texture.Width / displayScale);
         }
 
         // Call these versions when you don't have a SpriteBatch handy.
@@ -227,14 +229,14 @@ namespace CalypsoHelper {
         }
 
         public static void DrawUserPrimitives(GraphicsDevice graphicsDevice, PrimitiveType primitiveType, VertexPositionColor[] vertexData, int vertexOffset, int primitiveCount) {
-            // This scales the vertices in the caller's array in place. Passing the same array
-            // again scales it a second time.
+            // This scales a copy of the vertices, so the caller's array can be drawn again.
+            VertexPositionColor[] scaledData = (VertexPositionColor[])vertexData.Clone();
             for (int i = 0; i < vertexData.Length; i++) {
-                vertexData[i].Position.X = Scale(vertexData[i].Position.X);
-                vertexData[i].Position.Y = Scale(vertexData[i].Position.Y);
+                scaledData[i].Position.X = Scale(vertexData[i].Position.X);
+                scaledData[i].Position.Y = Scale(vertexData[i].Position.Y);
             }
 
-            graphicsDevice.DrawUserPrimitives<VertexPositionColor>(primitiveType, vertexData, vertexOffset, primitiveCount);
+            graphicsDevice.DrawUserPrimitives<VertexPositionColor>(primitiveType, scaledData, vertexOffset, primitiveCount);
         }
     }
 }

@@ -90,8 +90,9 @@ namespace CalypsoHelper
         /// </summary>
         public static void UnloadContent()
         {
-            // Only drops the references. The ContentManager still owns the loaded fonts.
-            fontDictionary = null;
+            // Only drops the references, keeping the dictionary for the next LoadContent. The
+            // ContentManager still owns the loaded fonts.
+            fontDictionary.Clear();
         }
 
         /// <summary>

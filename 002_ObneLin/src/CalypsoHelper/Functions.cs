@@ -539,11 +539,9 @@ namespace CalypsoHelper
         /// </summary>
         public static Color Shimmer(GameTime gameTime, int cycleTime)
         {
-            // Milliseconds is only the 0-999 part of the total time, not the total milliseconds,
-            // so the phase restarts every second whatever cycleTime is. With the default of 1000,
-            // sin(t*pi/1000) covers only half a wave per second, so brightness rises from 0.6 to
-            // 1.0 and back. It stays within 0.6 to 1.0 at that setting.
-            float time = (float)gameTime.TotalGameTime.Milliseconds;
+            // The phase restarts every cycleTime milliseconds, and sin(t*pi/cycleTime) covers half
+            // a wave in that time, so brightness rises from 0.6 to 1.0 and back once a cycle.
+            float time = (float)(gameTime.TotalGameTime.TotalMilliseconds % cycleTime);
             float brightness = .6f + 0.4f * (float)Math.Sin(time * Math.PI / cycleTime);
 
             return new Color(brightness, brightness, brightness, 1);

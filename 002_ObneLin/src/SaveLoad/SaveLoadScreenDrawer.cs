@@ -252,9 +252,10 @@ namespace SaveLoad
                     saveGameOffset = 1;
                 }
 
-                // Iterate through SaveGameDescriptions to display all the information 
+                // Iterate through SaveGameDescriptions to display all the information, from the
+                // first drawn slot to the last save
                 for (int numSaveGamesDisplayed = saveGameOffset;
-                    numSaveGamesDisplayed < Math.Min(numSlotsToDisplay, SaveLoadManager.SaveGameDescriptions.Count + saveGameOffset); numSaveGamesDisplayed++)
+                    numSaveGamesDisplayed < Math.Min(numSlotsToDisplay, SaveLoadManager.SaveGameDescriptions.Count - firstDrawnSlot); numSaveGamesDisplayed++)
                 {
 
                     Vector2 position = new Vector2(firstSlotPosition.X, firstSlotPosition.Y);

@@ -27,6 +27,11 @@ namespace ObneLin.GameStateManagement
         /// Written by the loader thread and read in Draw. -1 means no image has loaded yet.
         /// </summary>
         protected volatile int LastLoaded = -1;
+        /// <summary>
+        /// Guarded by the screenTexturesList lock. A texture made on another thread waits for the
+        /// game thread, so loads run outside the lock; whichever side ends last unloads.
+        /// </summary>
+        bool unloaded, loading;
 
         public struct Ad
         {
@@ -73,9 +78,26 @@ namespace ObneLin.GameStateManagement
         {
             foreach (Ad ad in adList)
             {
-                // The texture is added before LastLoaded is incremented, so a published index
-                // always has its texture in the list.
-                screenTexturesList.Add(localContentManager.Load<Texture2D>(ad.ImageName));
+                lock (screenTexturesList)
+                {
+                    if (unloaded)
+                        return;
+                    loading = true;
+                }
+                Texture2D texture = localContentManager.Load<Texture2D>(ad.ImageName);
+                lock (screenTexturesList)
+                {
+                    loading = false;
+                    // The screen was unloaded during this load: nothing more is loaded or kept.
+                    if (unloaded)
+                    {
+                        localContentManager.Unload();
+                        return;
+                    }
+                    // The texture is added before LastLoaded is incremented, so a published index
+                    // always has its texture in the list.
+                    screenTexturesList.Add(texture);
+                }
                 LastLoaded++;
             }
         }
@@ -88,7 +110,7 @@ namespace ObneLin.GameStateManagement
             }
             // The default constructor allows cancel and has no callback. The paused music resumes
             // in Update once this screen is no longer covered.
-            ScreenManager.AddScreen(new VideoPlayerScreen(adList[currentAd].VideoName), null);
+            ScreenManager.AddScreen(new VideoPlayerScreen(adList[selectedEntry].VideoName), null);
         }
 
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
@@ -138,7 +160,12 @@ namespace ObneLin.GameStateManagement
 
         public override void UnloadContent()
         {
-            localContentManager.Unload();
+            lock (screenTexturesList)
+            {
+                unloaded = true;
+                if (!loading)
+                    localContentManager.Unload();
+            }
 
             base.UnloadContent();
         }

@@ -21,6 +21,11 @@ namespace ObneLin.GameStateManagement
         /// thread writes it while the game thread reads it.
         /// </summary>
         protected volatile int loadCounter = -1;
+        /// <summary>
+        /// Guarded by the screenTexturesList lock. A texture made on another thread waits for the
+        /// game thread, so loads run outside the lock; whichever side ends last unloads.
+        /// </summary>
+        bool unloaded, loading;
         #endregion
         #region Load and Unload
         protected abstract void LoadScreens();
@@ -35,14 +40,36 @@ namespace ObneLin.GameStateManagement
         }
         protected void LoadScreen(string screen)
         {
-            screenTexturesList.Add(localContentManager.Load<Texture2D>(screen));
-            // The counter goes up only after Add, so any index up to loadCounter is already in the
-            // list.
-            loadCounter++;
+            lock (screenTexturesList)
+            {
+                if (unloaded)
+                    return;
+                loading = true;
+            }
+            Texture2D texture = localContentManager.Load<Texture2D>(screen);
+            lock (screenTexturesList)
+            {
+                loading = false;
+                // The screen was unloaded during this load: nothing more is loaded or kept.
+                if (unloaded)
+                {
+                    localContentManager.Unload();
+                    return;
+                }
+                screenTexturesList.Add(texture);
+                // The counter goes up only after Add, so any index up to loadCounter is already in
+                // the list.
+                loadCounter++;
+            }
         }
         public override void UnloadContent()
         {
-            localContentManager.Unload();
+            lock (screenTexturesList)
+            {
+                unloaded = true;
+                if (!loading)
+                    localContentManager.Unload();
+            }
             base.UnloadContent();
         }
         #endregion

@@ -119,6 +119,7 @@ namespace ObneLin.GameStateManagement
             {
                 waitingToSignIn = true;
                 awaitingSignInResult = false;
+                confirmationUp = false;
             }
         }
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)

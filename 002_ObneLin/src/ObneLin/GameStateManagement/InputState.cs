@@ -587,13 +587,13 @@ namespace ObneLin.GameStateManagement
                     if (CalypsoHelper.Functions.IsGamePad(P))
                     {
                         PlayerIndex controller;
-                        if (IsNewButtonPress(Buttons.LeftThumbstickDown, controllingPlayer, out controller))
+                        if (IsNewButtonPress(Buttons.LeftThumbstickDown, P, out controller))
                             return true;
-                        if (IsNewButtonPress(Buttons.LeftThumbstickRight, controllingPlayer, out controller))
+                        if (IsNewButtonPress(Buttons.LeftThumbstickRight, P, out controller))
                             return true;
-                        if (IsNewButtonPress(Buttons.LeftThumbstickUp, controllingPlayer, out controller))
+                        if (IsNewButtonPress(Buttons.LeftThumbstickUp, P, out controller))
                             return true;
-                        if (IsNewButtonPress(Buttons.LeftThumbstickLeft, controllingPlayer, out controller))
+                        if (IsNewButtonPress(Buttons.LeftThumbstickLeft, P, out controller))
                             return true;
                     }
                 }

@@ -439,7 +439,8 @@ namespace ObneLin.GameStateManagement
         /// </summary>
         public override void Draw(GameTime gameTime)
         {
-            menuScreenDrawer.Draw(this, menuTitle, MenuEntries, selectedEntry, NumVisible, gameTime);
+            if (isDraw)
+                menuScreenDrawer.Draw(this, menuTitle, MenuEntries, selectedEntry, NumVisible, gameTime);
         }
         #endregion
     }

@@ -263,16 +263,18 @@ namespace ObneLin.GameStateManagement
             // Pending screens are added before input is read and the stack is updated, so they
             // take part in this frame. Only one of each kind can be pending; a second call before
             // the next Update replaces the first.
-            if (pendingNotificationBoxScreenText != null)
+            // Each is taken and cleared in one step, so one stored meanwhile waits for the next
+            // Update instead of being cleared.
+            string notificationText = System.Threading.Interlocked.Exchange(ref pendingNotificationBoxScreenText, null);
+            if (notificationText != null)
             {
-                AddNotificationBox(pendingNotificationBoxScreenText);
-                pendingNotificationBoxScreenText = null;
+                AddNotificationBox(notificationText);
             }
 
-            if (pendingScreen != null)
+            GameScreen newScreen = System.Threading.Interlocked.Exchange(ref pendingScreen, null);
+            if (newScreen != null)
             {
-                AddScreen(pendingScreen);
-                pendingScreen = null;
+                AddScreen(newScreen);
             }
 
             // Read the keyboard and gamepad.

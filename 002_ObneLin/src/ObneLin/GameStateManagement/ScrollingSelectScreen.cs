@@ -44,8 +44,8 @@ namespace ObneLin.GameStateManagement
         protected List<Object> menuItemList = new List<Object>();
 
         /// <summary>
-        /// When hide is set, Draw shows nothing until hideLength seconds have passed. hideStart is
-        /// never assigned here and stays zero, so the time counts from the start of the game time.
+        /// When hide is set, Draw shows nothing until hideLength seconds have passed, counted from
+        /// hideStart, when the screen loads.
         /// </summary>
         bool hide;
         double hideLength;
@@ -79,6 +79,12 @@ namespace ObneLin.GameStateManagement
             {
                 hide = true;
             }
+        }
+
+        public override void LoadContent()
+        {
+            hideStart = ScreenManager.GameTime.TotalGameTime;
+            base.LoadContent();
         }
 
         #region Handle Input
