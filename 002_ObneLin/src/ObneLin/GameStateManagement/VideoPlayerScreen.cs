@@ -191,10 +191,8 @@ namespace ObneLin.GameStateManagement
                 SpriteBatchWrapper spriteBatch = ScreenManager.SpriteBatch;
                 spriteBatch.Begin();
                 // Scaled to fill the screen width. For example, a 1280-wide screen and a 640-wide
-                // video give a scale of 2. DrawCentered multiplies by DisplayScale, so the actual
-                // sizes are divided by it here.
-                DrawFunctions.DrawCentered(spriteBatch, videoPlayer.GetTexture(), new Vector2(GameConstants.Instance().ActualScreenWidth / 2, GameConstants.Instance().ActualScreenHeight / 2) / GameConstants.Instance().DisplayScale,
-                   Color.White, (float)GameConstants.Instance().ActualScreenWidth / (float)video.Width / GameConstants.Instance().DisplayScale);
+                // video give a scale of 2.
+                DrawFunctions.DrawFullScreen(spriteBatch, videoPlayer.GetTexture());
                 spriteBatch.End();
             }
         }
