@@ -26,7 +26,7 @@ namespace MyLibrary
             graphics = new GraphicsDeviceManager(this);
             Content.RootDirectory = "Content";
 
-            ((object)SettingsL.Instance).GetType(); //wakes up settings            
+            SettingsL.Instance.GetType(); //wakes up settings            
             DrawManager.InitGraphics(graphics, true);
             Calypso calypso = new Calypso(this);
             this.Components.Add(calypso);

@@ -106,7 +106,7 @@ namespace MyLibrary
         {
             get
             {
-                return (float)y / (float)yMax;
+                return (float)y / yMax;
             }
         }
 
@@ -121,7 +121,7 @@ namespace MyLibrary
         public float PercentFullAfterAddingText(int numLines, RawBook.ElementName elementName)
         {
             int newY = y + (int)(fontRegular.LineSpacing * Scale(elementName) * numLines);
-            return (float)newY / (float)yMax;
+            return (float)newY / yMax;
         }
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace MyLibrary.Screen
         static int fontSizeCalculator(int i)
         {
             // Shown point size, e.g. entry 2 gives 12 + 2 * 0.25 * 24 = 24.
-            return (int)(12f + i * fontScaleIncrement * (float)defaultFontSize);
+            return (int)(12f + i * fontScaleIncrement * defaultFontSize);
         }
 
         int ReverseEngineerEntryFromFontSize()
@@ -38,8 +38,7 @@ namespace MyLibrary.Screen
 
         public static string GetCurrentValue()
         {
-            string retVal = (SettingsL.Instance.fontScale * defaultFontSize).ToString();
-            return retVal;
+            return (SettingsL.Instance.fontScale * defaultFontSize).ToString();
         }
 
         public FontSizeScreen(bool ingame)

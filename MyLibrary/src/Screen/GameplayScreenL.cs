@@ -406,7 +406,7 @@ namespace MyLibrary.Screen
         /// </summary>
         int DrawSegment(string segment, float scale, int currentX, int y, bool rightJustified)
         {
-            string textToBeDrawn; ;
+            string textToBeDrawn;
 
             if (segment.Length >= 2 && segment.Substring(0, 2) == "i>")
             {
@@ -483,9 +483,7 @@ namespace MyLibrary.Screen
                 return currentX + length;
             }
             DrawFunctions.DrawString(ScreenManager.SpriteBatch, activeFont.GetFont(scale, out fontScale), textToBeDrawn, new Vector2(currentX, y), textColor, fontScale);
-            {
-                return currentX + length;
-            }
+            return currentX + length;
         }
 
         protected void DrawPage(int pageNumber, int x)
