@@ -260,7 +260,7 @@ namespace MyLibrary
             }
 
         }
-        public static void DoMenuLoad(ScreenManager ScreenManager, string fileName)
+        public static void DoMenuLoad(ScreenManager screenManager, string fileName)
         {
             // Set before loading so the pagination pause loop treats this book as the one being
             // read.
@@ -268,7 +268,7 @@ namespace MyLibrary
             LoadingPopUpScreen popUp = new LoadingPopUpScreen(LoadThread, fileName);
             popUp.OperationCompleted += delegate(object a, OperationCompletedEventArgs b)
             {
-                LoadingScreen.Load(ScreenManager, false, null, ScreenManager.GameplayScreenType);
+                LoadingScreen.Load(screenManager, false, null, ScreenManager.GameplayScreenType);
             };
             ScreenManager.AddScreenS(popUp);
         }

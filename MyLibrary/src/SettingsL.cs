@@ -142,10 +142,10 @@ namespace MyLibrary
             BookmarkCollection b = FindBookmarksFor(fileName);
             if (b == null)
             {
-                BookmarkCollection bl = new BookmarkCollection();
-                bl.fileName = fileName;
-                bl.lastBookmark = elementId;
-                bookmarkBooksList.Add(bl);
+                BookmarkCollection collection = new BookmarkCollection();
+                collection.fileName = fileName;
+                collection.lastBookmark = elementId;
+                bookmarkBooksList.Add(collection);
             }
             else
             {
@@ -173,9 +173,9 @@ namespace MyLibrary
 
         public bool HasBookmarks(string fileName)
         {
-            List<int> l = GetBookmarks(fileName);
+            List<int> bookmarks = GetBookmarks(fileName);
             // Callers may get null from GetBookmarks, so null counts as no bookmarks.
-            if (l == null || l.Count == 0)
+            if (bookmarks == null || bookmarks.Count == 0)
                 return false;
             return true;
         }

@@ -49,13 +49,13 @@ namespace MyLibrary.Screen
 			if (ingame)
 			{
 				//disable the indent toggle if the book in question is a play or poem
-				var temp = from x in BookInfoManager.BookList
+				var currentBook = from x in BookInfoManager.BookList
 						   where x.FileName == GameplayScreenL.bookFileName
 						   select x;
 
 				// First() throws if the current book file is missing from BookList, so
 				// GameplayScreenL.bookFileName must name a listed book when ingame.
-				if (temp.First().IgnoreIndents)
+				if (currentBook.First().IgnoreIndents)
 				{
 					MenuEntries.Last().IsActive = false;
 
@@ -101,16 +101,16 @@ namespace MyLibrary.Screen
 			SettingsL.Instance.indentParagraphs = !SettingsL.Instance.indentParagraphs;
 
 			//find and update entry
-			IEnumerable<MenuEntry> temp = MenuEntries.Where(x => x.Text == indentText);
+			IEnumerable<MenuEntry> indentEntry = MenuEntries.Where(x => x.Text == indentText);
 
 			if (SettingsL.Instance.indentParagraphs)
 			{
-				temp.First().SecondaryText = "Yes (Default)";
+				indentEntry.First().SecondaryText = "Yes (Default)";
 			}
 
 			else
 			{
-				temp.First().SecondaryText = "No";
+				indentEntry.First().SecondaryText = "No";
 			}
 
 			//need to repaginate both after exiting this screen and when coming back in from
