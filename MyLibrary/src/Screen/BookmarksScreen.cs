@@ -19,7 +19,7 @@ namespace MyLibrary.Screen
 	/// </summary>
 	class BookmarksScreen : MenuScreen
 	{
-		const string bookmarkText = "Bookmark";
+		protected const string bookmarkText = "Bookmark";
 		protected const string loadingString = "loading...";
 		/// <summary>
 		/// Page index where the last search stopped; later searches start here, relying on
@@ -83,11 +83,11 @@ namespace MyLibrary.Screen
 
 								else
 								{
-									bookmarkString = (page).ToString();
+									bookmarkString = page.ToString();
 								}
 
 								AddMenuEntry(bookmarkText, "pg. " + bookmarkString,
-									DoBookmarkStuff, false);
+									OnSelectBookmark, false);
 								// For resolved entries Attribute holds the page number.
 								MenuEntries.Last().Attribute = page;
 
@@ -115,7 +115,7 @@ namespace MyLibrary.Screen
 				{
 					do
 					{
-						AddMenuEntry(bookmarkText, loadingString, DoBookmarkStuff,
+						AddMenuEntry(bookmarkText, loadingString, OnSelectBookmark,
 							false);
 						// For entries still loading, Attribute holds the element id until Update
 						// replaces it with a page number.
@@ -251,7 +251,7 @@ namespace MyLibrary.Screen
 			}
 		}
 
-		void DoBookmarkStuff(object sender, PlayerIndexEventArgs e)
+		void OnSelectBookmark(object sender, PlayerIndexEventArgs e)
 		{
 			//if you haven't found its page yet, display a notification instead of
 			//bringing you to the page

@@ -221,7 +221,7 @@ namespace MyLibrary.Screen
             //remove all the bookmarks
             MenuEntries.RemoveAt(MenuEntries.Count - 1);
             // One entry is removed unconditionally first, then every trailing "Bookmark" entry.
-            while (MenuEntries.Last().Text == "Bookmark")
+            while (MenuEntries.Last().Text == bookmarkText)
             {
                 MenuEntries.RemoveAt(MenuEntries.Count - 1);
             }
