@@ -44,7 +44,7 @@ namespace CalypsoHelper {
         /// blurry sampling from positions that fall between pixels.
         /// </summary>
         private static Vector2 ScaleRound(Vector2 position) {
-            float displayScale = (float)GameConstants.Instance().DisplayScale;
+            float displayScale = GameConstants.Instance().DisplayScale;
 
             position.X = (int)(position.X * displayScale);
             position.Y = (int)(position.Y * displayScale);
@@ -53,7 +53,7 @@ namespace CalypsoHelper {
         }
 
         private static Vector2 Scale(Vector2 position) {
-            float displayScale = (float)GameConstants.Instance().DisplayScale;
+            float displayScale = GameConstants.Instance().DisplayScale;
 
             position.X = position.X * displayScale;
             position.Y = position.Y * displayScale;
@@ -177,7 +177,7 @@ namespace CalypsoHelper {
             // The origin at the full measured width anchors the right edge of the text at the
             // position. The origin is in unscaled font units, which is why it is not scaled by
             // DisplayScale.
-            spriteBatch.DrawString(font, text, scaledPosition, color, 0f, new Vector2(font.MeasureString(text).X, 0), scale * (float)GameConstants.Instance().DisplayScale, SpriteEffects.None, 0);
+            spriteBatch.DrawString(font, text, scaledPosition, color, 0f, new Vector2(font.MeasureString(text).X, 0), scale * GameConstants.Instance().DisplayScale, SpriteEffects.None, 0);
         }
 
         public static void DrawStringCentered(string text, int x, int y, Color color, float scale) {
@@ -225,7 +225,7 @@ namespace CalypsoHelper {
             color = Color.FromNonPremultiplied(color.ToVector4());
             // The rotation, effects and layerDepth arguments are not passed through. Text is
             // always drawn unrotated at depth 0.
-            spriteBatch.DrawString(font, text, scaledPosition, color, 0f, origin, (float)GameConstants.Instance().DisplayScale * scale, SpriteEffects.None, 0);
+            spriteBatch.DrawString(font, text, scaledPosition, color, 0f, origin, GameConstants.Instance().DisplayScale * scale, SpriteEffects.None, 0);
         }
 
         public static void DrawUserPrimitives(GraphicsDevice graphicsDevice, PrimitiveType primitiveType, VertexPositionColor[] vertexData, int vertexOffset, int primitiveCount) {

@@ -564,16 +564,16 @@ namespace CalypsoHelper
         {
             // The alpha is expected in 0..1, so 0.5 gives 127. Values outside that range wrap
             // around when cast to a byte instead of being clamped.
-            byte newAlpha = (byte)((float)alpha * 255);
+            byte newAlpha = (byte)(alpha * 255);
 
-            Color newColor = new Color((int)color.R, (int)color.G, (int)color.B, (int)newAlpha);
+            Color newColor = new Color(color.R, color.G, color.B, newAlpha);
 
             return newColor;
         }
 
         public static Color Color(Color color, byte alpha)
         {
-            Color newColor = new Color((int)color.R, (int)color.G, (int)color.B, (int)alpha);
+            Color newColor = new Color(color.R, color.G, color.B, alpha);
 
             return newColor;
         }
