@@ -363,14 +363,14 @@ namespace ObneLin.GameStateManagement
 
             Vector2 NewCenter = new Vector2(Functions.CenterX, Functions.CenterY - Functions.PercentOfActualHeight(.05));
             // show game logo
-            DrawFunctions.DrawCentered((SpriteBatch)spriteBatch, gameLogoTexture, NewCenter);
+            DrawFunctions.DrawCentered(spriteBatch, gameLogoTexture, NewCenter);
 
             Color fontColor = Functions.Shimmer(gameTime);
             // The text is drawn black at a slightly larger scale first, so it shows as an outline
             // behind the shimmering text.
-            DrawFunctions.DrawStringCentered((SpriteBatch)spriteBatch, font, "Press Start", new Vector2(Functions.CenterX, Functions.CenterY+PressStartYOffset), Color.Black, 1.55f);
+            DrawFunctions.DrawStringCentered(spriteBatch, font, "Press Start", new Vector2(Functions.CenterX, Functions.CenterY+PressStartYOffset), Color.Black, 1.55f);
 
-            DrawFunctions.DrawStringCentered((SpriteBatch)spriteBatch, font, "Press Start", new Vector2(Functions.CenterX, Functions.CenterY+PressStartYOffset), fontColor, 1.5f);
+            DrawFunctions.DrawStringCentered(spriteBatch, font, "Press Start", new Vector2(Functions.CenterX, Functions.CenterY+PressStartYOffset), fontColor, 1.5f);
         }
 
         public override void Draw(GameTime gameTime)
@@ -384,7 +384,7 @@ namespace ObneLin.GameStateManagement
 
                 // The top-left corner is offset by half the texture size so the logo is centred.
                 Vector2 NewCenter = new Vector2(Functions.CenterX - (companyLogoTexture.Width / 2), Functions.CenterY - (companyLogoTexture.Height / 2));
-                DrawFunctions.Draw((SpriteBatch)spriteBatch, companyLogoTexture, NewCenter, Functions.Color(Color.White, screenTransparency));
+                DrawFunctions.Draw(spriteBatch, companyLogoTexture, NewCenter, Functions.Color(Color.White, screenTransparency));
             }
             else
             {

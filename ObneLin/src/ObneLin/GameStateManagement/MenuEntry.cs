@@ -244,7 +244,7 @@ namespace ObneLin.GameStateManagement
 			// The entry's alpha always follows the screen transition, replacing the color's own
 			// alpha.
 			color = new Color(color.R, color.G, color.B,
-				(byte)(screen.TransitionAlpha));
+				screen.TransitionAlpha);
 			if (!IsActive && MenuEntry.fadeInactiveEntries)
 			{
 				// Inactive entries drop to a quarter of the alpha, but only when the static flag

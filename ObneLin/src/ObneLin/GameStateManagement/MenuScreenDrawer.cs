@@ -150,8 +150,8 @@ namespace ObneLin.GameStateManagement
         }
         private void DrawScrollBar(int numMenuEntries, float x, float y, byte transitionAlpha)
         {
-            float firstPercent = (float)firstVisible / (float)(numMenuEntries - 1);
-            float lastPercent = (float)lastDrawn / (float)(numMenuEntries - 1);
+            float firstPercent = (float)firstVisible / (numMenuEntries - 1);
+            float lastPercent = (float)lastDrawn / (numMenuEntries - 1);
             int scrollBarY = (int)(StartY - 0.5f * YOffset);
             int scrollBarWidth = 20;
             int scrollBarHeight = (int)(y - 0.5f * YOffset - scrollBarY);
@@ -226,7 +226,7 @@ namespace ObneLin.GameStateManagement
                 if (arrowPosX == 0)
                 {
                     //startX and ArrowPosX is different from that of menu options!
-                    arrowPosX = currentStartX + (int)CalculateArrowOffset(menuEntries);
+                    arrowPosX = currentStartX + CalculateArrowOffset(menuEntries);
                 }
 
                 DrawFunctions.Draw(ScreenManager.SpriteBatch, downArrowTexture, new Vector2(arrowPosX + downArrowTexture.Width, menuDrivingPosition.Y -
