@@ -31,7 +31,7 @@ namespace ObneLinGraphics
             // Scales the second quad to the sprite's height while keeping the frame's aspect
             // ratio. For example, height 64 and a 32-pixel frame give a scale of 2, so a
             // 16-pixel-wide frame becomes 32 wide.
-            float scale = (float)height / (float)texture2.FrameHeight;
+            float scale = height / texture2.FrameHeight;
             quad2 = new Quad(Vector3.Zero, Vector3.Down, Vector3.Backward, texture2.FrameWidth * scale, height, texture2.Texture);
         }
 

@@ -350,10 +350,10 @@ namespace SaveLoad
                     DrawFunctions.Draw(spriteBatch, scrollBarTexture, new Rectangle(width, top, 20, height), Color.White);
 
                     //This part defines the dimensions of the scroll bar itself
-                    float newtop = ((float)firstStoryNum / (float)numStories) * height + top; //changes the top of the scroll bar according to saves
+                    float newtop = ((float)firstStoryNum / numStories) * height + top; //changes the top of the scroll bar according to saves
                     // The thumb length is the visible fraction of the track: 6 of 12 rows gives
                     // 200 pixels, before a 4 pixel inset on each side.
-                    float horzSpace = ((float)numSlotsToDisplay / (float)numStories) * height; //changes how much of the scroll bar goes dark
+                    float horzSpace = ((float)numSlotsToDisplay / numStories) * height; //changes how much of the scroll bar goes dark
                     int horzSize = 4; //changes the horizontal space between the light and dark parts of the scroll bar
                     //Draw the sroll bar
                     DrawFunctions.Draw(spriteBatch, scrollBarTexture, new Rectangle(width + horzSize, (int)newtop + horzSize, 20 - (2 * horzSize), (int)horzSpace - (2 * horzSize)), Color.Gray);
@@ -364,7 +364,7 @@ namespace SaveLoad
             if (SaveLoadManager.waitForFileOperation)
             {
                 DrawFunctions.DrawStringCentered(spriteBatch, FontManager.GetFont(FontManager.FontName.GearInfoFont), "Save in Progress...",
-                    new Vector2((float)Functions.CenterX, (float)Functions.CenterY), Color.Black, 1.5f);
+                    new Vector2(Functions.CenterX, Functions.CenterY), Color.Black, 1.5f);
             }
 
             // A null description list is treated as no storage device. An empty list only shows a
