@@ -68,7 +68,7 @@ namespace SaveLoad
         /// Holds the player who asked for the keyboard while the Guide was already open. Update
         /// opens the keyboard once the Guide closes.
         /// </summary>
-        PlayerIndex? keyboardRequested = new PlayerIndex?();
+        PlayerIndex? keyboardRequested = null;
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
             // if a keyboard input was requested, and is not visible (because the guide is open), create the keyboard when its visible

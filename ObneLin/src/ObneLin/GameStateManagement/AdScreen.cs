@@ -144,7 +144,7 @@ namespace ObneLin.GameStateManagement
             {
                 DrawFunctions.DrawFullScreen(spriteBatch, screenTexturesList[currentAd]);
             }
-            spriteBatch.End(); ;
+            spriteBatch.End();
 
             base.Draw(gameTime);
 

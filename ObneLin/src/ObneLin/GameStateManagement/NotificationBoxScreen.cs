@@ -132,7 +132,7 @@ namespace ObneLin.GameStateManagement
             // gets 0.5, drawn at 0.75, which is 69 pixels wide.
             float AbuttonScale = DefaultIconSize / AbuttonTexture.Width;
 
-            DrawFunctions.Draw(spriteBatch, AbuttonTexture, new Vector2(UsageStringPosition.X, textPosition.Y + textSize.Y), new Rectangle?(), Color.White, 0, AbuttonOrigin, AbuttonScale * scale, SpriteEffects.None, 0);
+            DrawFunctions.Draw(spriteBatch, AbuttonTexture, new Vector2(UsageStringPosition.X, textPosition.Y + textSize.Y), null, Color.White, 0, AbuttonOrigin, AbuttonScale * scale, SpriteEffects.None, 0);
             #endregion
             spriteBatch.End();
 
