@@ -566,16 +566,12 @@ namespace CalypsoHelper
             // around when cast to a byte instead of being clamped.
             byte newAlpha = (byte)(alpha * 255);
 
-            Color newColor = new Color(color.R, color.G, color.B, newAlpha);
-
-            return newColor;
+            return new Color(color.R, color.G, color.B, newAlpha);
         }
 
         public static Color Color(Color color, byte alpha)
         {
-            Color newColor = new Color(color.R, color.G, color.B, alpha);
-
-            return newColor;
+            return new Color(color.R, color.G, color.B, alpha);
         }
 
         /// <summary>

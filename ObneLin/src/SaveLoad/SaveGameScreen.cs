@@ -74,8 +74,7 @@ namespace SaveLoad
             // if a keyboard input was requested, and is not visible (because the guide is open), create the keyboard when its visible
             if (keyboardRequested.HasValue && !Microsoft.Xna.Framework.GamerServices.Guide.IsVisible)
             {
-                PlayerIndex playerIndexTemp = keyboardRequested.Value;
-                Microsoft.Xna.Framework.GamerServices.Guide.BeginShowKeyboardInput(playerIndexTemp, screenText.title, screenText.instructionToUser, defaultTextFinal, OnSaveDescriptionEntered, null);
+                Microsoft.Xna.Framework.GamerServices.Guide.BeginShowKeyboardInput(keyboardRequested.Value, screenText.title, screenText.instructionToUser, defaultTextFinal, OnSaveDescriptionEntered, null);
                 // have to do this or it will keep loading
                 keyboardRequested = null;
             }
