@@ -35,8 +35,8 @@ namespace ObneLin.GameStateManagement
             this.GoldOnly = goldOnly;
 
             // set our defaults
-            this.activatedControllers = new bool[4];
-            this.gamePadTypes = new GamePadType[4];
+            this.activatedControllers = new bool[InputState.MaxInputs];
+            this.gamePadTypes = new GamePadType[InputState.MaxInputs];
 
             if (existingDefault)
             {
@@ -45,7 +45,7 @@ namespace ObneLin.GameStateManagement
                 // copy the blocked out array to our local array
                 InputState.IsActive.CopyTo(activatedControllers, 0);
 
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < InputState.MaxInputs; i++)
                 {
                     // Runs after the copy so the previous selection is kept before the shared
                     // array is opened up.
@@ -55,7 +55,7 @@ namespace ObneLin.GameStateManagement
             else
             {
                 // all false by default
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < InputState.MaxInputs; i++)
                 {
                     InputState.IsActive[i] = true;
                     activatedControllers[i] = false;
@@ -131,7 +131,7 @@ namespace ObneLin.GameStateManagement
         public override void HandleInput(InputState input)
         {
             // look for any key where a controller has been pressed
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < InputState.MaxInputs; i++)
             {
                 // set the controller activated on the A button
                 PlayerIndex playerIndex;

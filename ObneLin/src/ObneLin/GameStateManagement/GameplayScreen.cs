@@ -128,7 +128,7 @@ namespace ObneLin.GameStateManagement
             // get Xbox 360 gamepad states
             GamePadState[] gamePadStates = input.CurrentGamePadStates;
             bool controllerWasUnplugged = false;
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < InputState.MaxInputs; i++)
             {
                 if (InputState.IsActive[i])
                 {

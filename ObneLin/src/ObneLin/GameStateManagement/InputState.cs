@@ -351,9 +351,8 @@ namespace ObneLin.GameStateManagement
             {
                 int i;
                 bool isDown = false;
-                // The bound 4 matches MaxInputs. When nothing matches, playerIndex defaults to
-                // One.
-                for (i = 0; i < 4; i++)
+                // When nothing matches, playerIndex defaults to One.
+                for (i = 0; i < MaxInputs; i++)
                 {
                     isDown = (CurrentKeyboardStates[i].IsKeyDown(Keys.Up) || 
                         CurrentGamePadStates[i].DPad.Up == ButtonState.Pressed || 
@@ -387,7 +386,7 @@ namespace ObneLin.GameStateManagement
             {
                 int i;
                 bool isDown = false;
-                for (i = 0; i < 4; i++)
+                for (i = 0; i < MaxInputs; i++)
                 {
                     isDown = (CurrentKeyboardStates[i].IsKeyDown(Keys.Down) || 
                         CurrentGamePadStates[i].DPad.Down == ButtonState.Pressed ||
@@ -421,7 +420,7 @@ namespace ObneLin.GameStateManagement
             {
                 int i;
                 bool isDown = false;
-                for (i = 0; i < 4; i++)
+                for (i = 0; i < MaxInputs; i++)
                 {
                     isDown = (CurrentKeyboardStates[i].IsKeyDown(Keys.Left) || 
                         CurrentGamePadStates[i].DPad.Left == ButtonState.Pressed ||
@@ -457,7 +456,7 @@ namespace ObneLin.GameStateManagement
             {
                 int i;
                 bool isDown = false;
-                for (i = 0; i < 4; i++)
+                for (i = 0; i < MaxInputs; i++)
                 {
                     isDown = (CurrentKeyboardStates[i].IsKeyDown(Keys.Right) || 
                         CurrentGamePadStates[i].DPad.Right == ButtonState.Pressed ||

@@ -111,7 +111,7 @@ namespace ObneLin.GameStateManagement
 
             // Scales the icon to 46 pixels wide before the screen scale is applied. For example, a
             // 92-pixel-wide texture gives 0.5.
-            float ratio = 46.0f / BbuttonTexture.Width;
+            float ratio = DefaultIconSize / BbuttonTexture.Width;
             // X lines the icon up with the B in the usage line. Y puts its bottom at the bottom of
             // the centred message text.
             CalypsoHelper.DrawFunctions.Draw(spriteBatch, BbuttonTexture, new Vector2(usage.X + scale * font.MeasureString(" A  OK       ").X, textPosition.Y + textSize.Y), null, Color.White, 0, center, ratio * scale, SpriteEffects.None, 0);
