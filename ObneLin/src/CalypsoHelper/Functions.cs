@@ -355,13 +355,13 @@ namespace CalypsoHelper
 
             Type[] values = new Type[fields.Length];
 
-            foreach (var tempValue in fields)
+            foreach (var field in fields)
             {
                 // Each value is stored at its numeric value as the index, so the enum must have
                 // values 0..n-1 with no gaps. A value that is negative or n or above throws
                 // IndexOutOfRangeException. The (int) cast also throws for an enum whose
                 // underlying type is not int.
-                values[(int)tempValue.GetValue(0)] = (Type)tempValue.GetValue(typeof(Type));
+                values[(int)field.GetValue(0)] = (Type)field.GetValue(typeof(Type));
             }
 
             return values;

@@ -50,25 +50,25 @@ namespace ObneLinGraphics
             // Every content file whose name contains baseName is used, in ContentFiles order. This
             // includes any longer names that merely contain it. The query is re-run on each
             // Count() and ElementAt() call.
-            var enumerable = from filename in FileManager.ContentFiles
+            var textureFiles = from filename in FileManager.ContentFiles
                              where filename.Contains(baseName)
                              select filename;
             // Rounds up so all frames fit. For example, 9 frames over 3 files gives 3 each, and 10
             // over 3 gives 4, with the files getting 4, 4 and 2. No matching files makes this a
             // division by zero.
-            framesPerTexture = frameCount / enumerable.Count();
-            int remainder = frameCount % enumerable.Count();
+            framesPerTexture = frameCount / textureFiles.Count();
+            int remainder = frameCount % textureFiles.Count();
             if (remainder != 0)
             {
                 framesPerTexture += 1;
             }
 
             int framesLeft = frameCount;
-            for (int i = 0; i < enumerable.Count(); i++)
+            for (int i = 0; i < textureFiles.Count(); i++)
             {
                 AnimatedTexture animatedTexture = new AnimatedTexture(horizontal);
                 // The last file gets only the frames left over.
-                animatedTexture.Load(content, enumerable.ElementAt(i), Math.Min(framesLeft, framesPerTexture));
+                animatedTexture.Load(content, textureFiles.ElementAt(i), Math.Min(framesLeft, framesPerTexture));
                 textureList.Add(animatedTexture);
                 framesLeft -= framesPerTexture;
             }

@@ -180,10 +180,10 @@ namespace ObneLin.GameStateManagement
 
             foreach (MenuEntry entry in this.MenuEntries)
             {
-                float tempX = ScreenManager.Font.MeasureString(entry.Text).X;
-                if (tempX > longestWidth)
+                float width = ScreenManager.Font.MeasureString(entry.Text).X;
+                if (width > longestWidth)
                 {
-                    longestWidth = tempX;
+                    longestWidth = width;
                 }
             }
             return longestWidth;

@@ -65,15 +65,15 @@ namespace ObneLin.GameStateManagement
         {
             SpriteFont font = ScreenManager.Font;
             float maxWidth = 0;
-            float tempWidth;
+            float width;
 
             foreach (MenuEntry entry in menuEntries)
             {
-                tempWidth = font.MeasureString(entry.Text).X * Scale.X;
+                width = font.MeasureString(entry.Text).X * Scale.X;
 
-                if (tempWidth > maxWidth)
+                if (width > maxWidth)
                 {
-                    maxWidth = tempWidth;
+                    maxWidth = width;
                 }
             }
 
@@ -113,7 +113,7 @@ namespace ObneLin.GameStateManagement
         {
             float max = Functions.PercentOfWidth(0.3);
             bool settingsStarted = false;
-            float temp;
+            float width;
             foreach (MenuEntry entry in menuEntries)
             {
                 if (!settingsStarted)
@@ -126,21 +126,21 @@ namespace ObneLin.GameStateManagement
 
                 if (!settingsStarted)
                 {
-                    temp = ScreenManager.Font.MeasureString(entry.Text + " ").X * this.Scale.X * 1.1f;
-                    if (temp > max)
+                    width = ScreenManager.Font.MeasureString(entry.Text + " ").X * this.Scale.X * 1.1f;
+                    if (width > max)
                     {
-                        max = temp;
+                        max = width;
                     }
                 }
                 else
                 {
                     if (entry.SecondaryText != null)
                     {
-                        temp = entry.SecondaryTextOffset +
+                        width = entry.SecondaryTextOffset +
                             ScreenManager.Font.MeasureString(entry.SecondaryText + " ").X * this.Scale.X * 1.1f;
-                        if (temp > max)
+                        if (width > max)
                         {
-                            max = temp;
+                            max = width;
                         }
                     }
                 }
