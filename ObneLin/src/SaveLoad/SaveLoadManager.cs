@@ -127,7 +127,7 @@ namespace SaveLoad
         /// </param>
         /// <param name="dataSize">The size of the data (in bytes).</param>
         /// <returns>A bool determining whether a save could be completed.</returns>
-        public static bool SaveSession(SaveGameDescription overwriteDescription, string newDescription, string description2, object data, int dataSize)
+        public static bool SaveSession(SaveGameDescription overwriteDescription, string newName, string newDescription, object data, int dataSize)
         {
             // The returned value comes from GetStorageDevice; the outcome of the write inside the
             // callback does not change it.
@@ -141,7 +141,7 @@ namespace SaveLoad
                     // Decimal megabytes rounded to one place: 1,260,000 bytes gives "1.3 MB".
                     string fileSize = Math.Round(((double)dataSize / 1000000), 1).ToString() + " MB";
 
-                    SaveSessionResult(storageDevice, overwriteDescription, newDescription, description2, fileSize, data);
+                    SaveSessionResult(storageDevice, overwriteDescription, newName, newDescription, fileSize, data);
                 }
                 else
                 {

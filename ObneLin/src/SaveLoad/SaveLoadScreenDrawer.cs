@@ -344,10 +344,10 @@ namespace SaveLoad
                 if (numSlotsToDisplay < numStories)
                 {
                     //Display the scroll bar
-                    int width = Functions.CenterX + 540;
+                    int left = Functions.CenterX + 540;
                     int top = Functions.CenterY - 200;
                     int height = 400;
-                    DrawFunctions.Draw(spriteBatch, scrollBarTexture, new Rectangle(width, top, 20, height), Color.White);
+                    DrawFunctions.Draw(spriteBatch, scrollBarTexture, new Rectangle(left, top, 20, height), Color.White);
 
                     //This part defines the dimensions of the scroll bar itself
                     float newtop = ((float)firstStoryNum / numStories) * height + top; //changes the top of the scroll bar according to saves
@@ -356,7 +356,7 @@ namespace SaveLoad
                     float horzSpace = ((float)numSlotsToDisplay / numStories) * height; //changes how much of the scroll bar goes dark
                     int horzSize = 4; //changes the horizontal space between the light and dark parts of the scroll bar
                     //Draw the sroll bar
-                    DrawFunctions.Draw(spriteBatch, scrollBarTexture, new Rectangle(width + horzSize, (int)newtop + horzSize, 20 - (2 * horzSize), (int)horzSpace - (2 * horzSize)), Color.Gray);
+                    DrawFunctions.Draw(spriteBatch, scrollBarTexture, new Rectangle(left + horzSize, (int)newtop + horzSize, 20 - (2 * horzSize), (int)horzSpace - (2 * horzSize)), Color.Gray);
                 }
             }
 

@@ -104,7 +104,7 @@ namespace ObneLin.GameStateManagement
 
             // An origin of (0, texture height) pins the icon's bottom-left corner, so its bottom
             // edge sits on the Y passed below.
-            Vector2 center = new Vector2(0, BbuttonTexture.Height);
+            Vector2 origin = new Vector2(0, BbuttonTexture.Height);
             Vector2 usage = CalculateTextPosition(usageText);
 
             spriteBatch.Begin();
@@ -114,7 +114,7 @@ namespace ObneLin.GameStateManagement
             float ratio = DefaultIconSize / BbuttonTexture.Width;
             // X lines the icon up with the B in the usage line. Y puts its bottom at the bottom of
             // the centred message text.
-            CalypsoHelper.DrawFunctions.Draw(spriteBatch, BbuttonTexture, new Vector2(usage.X + scale * font.MeasureString(" A  OK       ").X, textPosition.Y + textSize.Y), null, Color.White, 0, center, ratio * scale, SpriteEffects.None, 0);
+            CalypsoHelper.DrawFunctions.Draw(spriteBatch, BbuttonTexture, new Vector2(usage.X + scale * font.MeasureString(" A  OK       ").X, textPosition.Y + textSize.Y), null, Color.White, 0, origin, ratio * scale, SpriteEffects.None, 0);
 
             spriteBatch.End();
         }

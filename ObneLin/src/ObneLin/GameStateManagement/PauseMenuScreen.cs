@@ -31,10 +31,10 @@ namespace ObneLin.GameStateManagement
 
 		public override void HandleInput (InputState input)
 		{
-			PlayerIndex ignored;
+			PlayerIndex playerIndex;
 			// Start also closes the pause menu. The base input handling still runs afterwards.
-			if (input.IsNewButtonPress(Buttons.Start, ControllingPlayer, out ignored)) {
-				OnCancel(ignored);
+			if (input.IsNewButtonPress(Buttons.Start, ControllingPlayer, out playerIndex)) {
+				OnCancel(playerIndex);
 			}
 
 			base.HandleInput (input);
