@@ -84,15 +84,17 @@ namespace MyLibrary.Tests
 
         /// <summary>
         /// With seven saves the list scrolls; deleting the last one while it is the bottom row
-        /// leaves six, drawn from the same top row.
+        /// leaves six, drawn from the same top row. Deleting the only save leaves an empty list.
         /// </summary>
-        [Fact]
-        public void LoadScreenDeletesTheLastSaveWhileScrolledToIt()
+        [Theory]
+        [InlineData(7)]
+        [InlineData(1)]
+        public void LoadScreenDeletesTheLastSaveWhileScrolledToIt(int saves)
         {
             host.ToMainMenu();
             string folder = Directory.CreateDirectory(Path.Combine(GameHost.StorageFolder, "Classic Works Library")).FullName;
             var serializer = new XmlSerializer(typeof(SaveGameDescription));
-            for (int day = 1; day <= 7; day++)
+            for (int day = 1; day <= saves; day++)
             {
                 File.WriteAllText(Path.Combine(folder, "ScrollSaveGame" + day + ".xml"), "data");
                 using (Stream stream = File.Create(Path.Combine(folder, "ScrollSaveGameDescription" + day + ".xml")))
@@ -104,14 +106,14 @@ namespace MyLibrary.Tests
             {
                 host.Do(() => host.ScreenManager.AddScreen(new LoadGameScreen("Load?", "Scroll", "Scroll game"), PlayerIndex.One));
                 host.WaitForTop<LoadGameScreen>();
-                host.WaitFor(() => SaveLoadManager.SaveGameDescriptions.Count == 7, "the seven saves");
+                host.WaitFor(() => SaveLoadManager.SaveGameDescriptions.Count == saves, "the saves");
                 host.Press(Buttons.DPadUp, Buttons.Back);
                 host.WaitForTop<MessageBoxScreen>();
                 host.Press(Buttons.A);
-                host.WaitFor(() => SaveLoadManager.SaveGameDescriptions.Count == 6, "the delete");
+                host.WaitFor(() => SaveLoadManager.SaveGameDescriptions.Count == saves - 1, "the delete");
                 host.WaitForTop<LoadGameScreen>();
                 host.Frames(5);
-                Assert.Equal(new[] { "Day 7", "Day 6", "Day 5", "Day 4", "Day 3", "Day 2" }, host.Get(() => SaveLoadManager.SaveGameDescriptions.Select(d => d.ChapterName).ToList()));
+                Assert.Equal(Enumerable.Range(2, saves - 1).Reverse().Select(day => "Day " + day), host.Get(() => SaveLoadManager.SaveGameDescriptions.Select(d => d.ChapterName).ToList()));
                 host.Press(Buttons.B);
                 host.WaitForTop<MyLibrary.Screen.MainMenuScreenL>();
             }

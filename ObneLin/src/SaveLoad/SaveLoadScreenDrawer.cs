@@ -253,8 +253,9 @@ namespace SaveLoad
                 }
 
                 // Iterate through SaveGameDescriptions to display all the information, from the
-                // first drawn slot to the last save
-                for (int numSaveGamesDisplayed = saveGameOffset;
+                // first drawn slot to the last save. Rows start at save 0 at the earliest: in Load
+                // mode a first drawn slot of -1 (the emptied list) has no New Save row.
+                for (int numSaveGamesDisplayed = Math.Max(saveGameOffset, -firstDrawnSlot);
                     numSaveGamesDisplayed < Math.Min(numSlotsToDisplay, SaveLoadManager.SaveGameDescriptions.Count - firstDrawnSlot); numSaveGamesDisplayed++)
                 {
 
