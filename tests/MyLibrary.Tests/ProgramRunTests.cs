@@ -11,14 +11,14 @@ namespace MyLibrary.Tests
     /// </summary>
     public class ProgramRunTests
     {
-        static int Run(string storage, string padScript, params string[] environment)
+        static Process Start(string arguments, string storage, string padScript, params string[] environment)
         {
             string folder = AppContext.BaseDirectory;
             string pipe = Path.Combine(storage, "pad");
             Directory.CreateDirectory(storage);
             Process.Start("mkfifo", pipe).WaitForExit();
 
-            var start = new ProcessStartInfo("dotnet", "MyLibrary.dll")
+            var start = new ProcessStartInfo("dotnet", arguments)
             {
                 WorkingDirectory = folder,
             };
@@ -31,9 +31,15 @@ namespace MyLibrary.Tests
                 start.Environment[variable] = "1";
             }
 
-            using (Process program = Process.Start(start))
+            Process program = Process.Start(start);
+            File.WriteAllText(pipe, padScript);
+            return program;
+        }
+
+        static int Run(string storage, string padScript, params string[] environment)
+        {
+            using (Process program = Start("MyLibrary.dll", storage, padScript, environment))
             {
-                File.WriteAllText(pipe, padScript);
                 if (!program.WaitForExit(90000))
                 {
                     program.Kill(true);
@@ -65,6 +71,21 @@ namespace MyLibrary.Tests
             string storage = Path.Combine(Path.GetTempPath(), "mylibrary-run-" + Guid.NewGuid());
             Assert.Equal(0, Run(storage, "wait 9000\nStart\nwait 2000\nA\nwait 3000\nB\nwait 1500\nA\n", "XNA_SIGNIN_NONE"));
             Assert.False(Directory.Exists(Path.Combine(storage, "Classic Works Library")));
+        }
+
+        /// <summary>
+        /// The engine example's slideshow is its first screen, loaded before the screen manager's
+        /// first update: it starts, and A past both slides closes it without ending the program.
+        /// </summary>
+        [Fact]
+        public void ExampleSlideshowStartsBeforeTheFirstUpdate()
+        {
+            string storage = Path.Combine(Path.GetTempPath(), "mylibrary-run-" + Guid.NewGuid());
+            using (Process program = Start("ObneLinExample.dll slideshow", storage, "wait 3000\nA\nwait 500\nA\n"))
+            {
+                Assert.False(program.WaitForExit(8000), "The example ended.");
+                program.Kill(true);
+            }
         }
     }
 }

@@ -62,7 +62,9 @@ namespace ObneLin.GameStateManagement
         #region Init Methods.
         protected override void LoadScreens()
         {
-            hideStart = ScreenManager.GameTime.TotalGameTime;
+            // Before the screen manager's first update there is no game time yet: the clock
+            // still stands at zero.
+            hideStart = ScreenManager.GameTime?.TotalGameTime ?? TimeSpan.Zero;
             if (provideBackground)
             {
                 // Loaded only when a background is wanted, since Draw uses it only then.
